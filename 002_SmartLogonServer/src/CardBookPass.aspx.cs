@@ -1,0 +1,22 @@
+namespace SmartLogonServer
+{
+#region 必要的名域导入
+    using System;
+    using System.Web;
+    using System.Web.Security;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+    using System.Web.UI.WebControls.WebParts;
+#endregion
+   
+
+    public partial class CardBookPass : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+            
+        }
+    }
+}

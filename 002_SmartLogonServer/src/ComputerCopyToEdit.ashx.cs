@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Newtonsoft.Json;
+
+namespace SmartLogonServer
+{
+    /// <summary>
+    /// ComputerCopyToEdit 的摘要说明
+    /// </summary>
+    public class ComputerCopyToEdit : HttpBase
+    {
+
+        public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
+        {
+            string others = context.Request.Params[@"others"];
+            string temp2 = context.Request.Params[@"computerid"];
+            if (temp2 == null || others == null) { return; }
+            string[] others_s = others.Split(new char[]{','});
+            DBSvr.DBConn.ComputerCard_Copyto(temp2, others_s, username);
+            Dictionary<string, bool> data = new Dictionary<string, bool>();
+            data.Add(@"result", true);
+            context.Response.Write(JsonConvert.SerializeObject(data));
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using DBSvr;
+using System.Web;
+using System.Security;
+using System.Security.Cryptography;
+using Newtonsoft.Json;
+
+namespace SmartLogonServer
+{
+    public class NewsPCSelect : HttpBase
+    {
+        public NewsPCSelect():base(true)
+        {
+
+        }
+        public override void GetDataAndResponse(string DataFromWeb, HttpContext context)
+        {
+            
+            int index = DataFromWeb.IndexOf('&');
+            DataFromWeb = DataFromWeb.Substring(0, index);
+            string offset = "0";
+            string limit = "0";
+            string newsid = "";
+            int pageStartIndex = 0;
+            int pageNum = 0;
+            var deserializedProduct = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
+
+            if (deserializedProduct.ContainsKey("limit"))
+            {
+                limit = deserializedProduct["limit"].ToString();
+            }
+            if (deserializedProduct.ContainsKey("offset"))
+            {
+                offset = deserializedProduct["offset"].ToString();
+            }
+
+            if (deserializedProduct.ContainsKey("newsid"))
+            {
+                newsid = deserializedProduct["newsid"].ToString();
+            }
+            Int32.TryParse(limit, out pageNum);
+            Int32.TryParse(offset, out pageStartIndex);
+            if (newsid == "")
+                return;
+             int pagecount=0;
+             string jsonStr = this.DataTableToJsonWithJsonNet(DBConn.Newsd_SelectComputers(newsid,out pagecount,pageNum,pageStartIndex), pagecount);
+             StringBuilder builder = new StringBuilder();
+             builder.Append(jsonStr);
+             context.Response.Write(builder.ToString());
+        }
+    }
+}

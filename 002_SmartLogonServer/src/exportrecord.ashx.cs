@@ -1,0 +1,61 @@
+using System;
+using System.Web;
+using System.IO;
+using System.Text;
+using System.Data;
+
+namespace SmartLogonServer
+{
+    /// <summary>
+    /// exportrecord 的摘要说明
+    /// </summary>
+    public class exportrecord : HttpBase
+    {
+        #region method
+        public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
+        {
+            string strPCCode = "";
+            string strPCName="";
+            string strCardHolder="";
+            string strCardNo = "";
+            string strStartTime="";
+            string strEndTime="";
+            DateTime dt_begin = DateTime.Now;
+            DateTime dt_24hoursbefore = dt_begin.AddDays(-6);
+            strStartTime = dt_24hoursbefore.ToString("yyyy-MM-dd");
+            strEndTime = DateTime.Now.ToString("yyyy-MM-dd");
+            string tikctype = "0";
+            strPCCode = context.Request.Params["pccode"].ToString();
+            strPCName = context.Request.Params["name"].ToString();
+            strCardHolder = context.Request.Params["holdername"].ToString();
+            strCardNo = context.Request.Params["cardno"].ToString();
+            strStartTime = context.Request.Params["start"].ToString();
+            strEndTime = context.Request.Params["end"].ToString();
+            tikctype = context.Request.Params["type"].ToString();
+            StringWriter csvstringwriter = DBSvr.DBConn.Record_GetRecordToExport(groupname,strStartTime, strEndTime,strPCCode,strPCName,strCardHolder,strCardNo,tikctype);
+        
+            Byte[] strArr = System.Text.Encoding.Default.GetBytes(csvstringwriter.GetStringBuilder().ToString());
+            
+            if (File.Exists(DBSvr.RecordName))
+            {
+                File.Delete(DBSvr.RecordName);
+            }
+            FileStream fs = new FileStream(DBSvr.RecordName, FileMode.CreateNew);
+            try
+            {
+                fs.Write(strArr, 0, strArr.Length);
+           }
+            finally
+            {
+                if (fs != null) ((IDisposable)fs).Dispose();
+            }
+            context.Response.AddHeader("Content-Disposition", "attachment; filename=test.csv");
+            context.Response.ContentType = "text/plain;charset=gb2312";
+            
+            context.Response.Write("recorddown.csv");
+            context.Response.End();
+            
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Drawing;
+using System.Drawing.Imaging;
+namespace SmartLogonServer
+{
+    /// <summary>
+    /// savesysparam 的摘要说明
+    /// </summary>
+    public class savesysparam : HttpBase
+    {
+        #region method
+        public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
+        {
+            bool bok = false;
+            string strKey = context.Request.Params["key"];
+            string strValue = context.Request.Params["value"];
+            if (strKey.Equals("img"))
+            {
+                string sAH = strValue;
+                int iH = sAH.IndexOf("base64,");
+                string sBitmap2 = sAH.Substring(iH + 7);
+                Image img2 = ComputerUIEdit.Base64ToImage(sBitmap2);
+                img2.Save(ComputerUIEdit.ImageFileName+"logoui.bmp", ImageFormat.Bmp);
+                strValue = "Images/logoui.bmp";
+            }
+            bok = DBSvr.DBConn.SysParam_Save(strKey, strValue);
+            Dictionary<string, Boolean> dr = new Dictionary<string, Boolean>();
+            dr.Add("result", bok);
+            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(dr));
+        }
+        #endregion
+    }
+}
