@@ -2,7 +2,7 @@ using System;
 
 namespace SmartLogonServer
 {
-    public class CardManage : SmartLogon.BasewebMIREVIK
+    public class CardManage : BasewebMIREVIK
     {
         protected void Page_Load(object sender, EventArgs e)
         {

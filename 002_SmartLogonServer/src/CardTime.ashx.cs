@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Drawing.Imaging;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

@@ -6,7 +6,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Drawing.Imaging;
 using System.Data;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

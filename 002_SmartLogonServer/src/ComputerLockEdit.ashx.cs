@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

@@ -6,7 +6,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

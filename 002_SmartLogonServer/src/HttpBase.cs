@@ -14,11 +14,15 @@ namespace SmartLogonServer
         public string username;
         public string groupname;
         protected bool isAdmin;
+        // needLogin 为 false 时不登录也可调用（webnewsinfo）
+        private bool needLogin = true;
+        public HttpBase() { }
+        public HttpBase(bool needLogin) { this.needLogin = needLogin; }
         public void ProcessRequest(HttpContext context)
         {
-            if (context.Session[@"UserName"] == null) { return; }
-            username = context.Session[@"UserName"].ToString();
-            groupname = context.Session[@"GroupName"].ToString();
+            if (context.Session[@"UserName"] == null && needLogin) { return; }
+            username = Convert.ToString(context.Session[@"UserName"]);
+            groupname = Convert.ToString(context.Session[@"GroupName"]);
             object ugroup = context.Session["Mode"];
             if (ugroup != null)
             {
@@ -42,7 +46,7 @@ namespace SmartLogonServer
                 System.Reflection.PropertyInfo p = t.GetProperty("QueryStringBytes", System.Reflection.BindingFlags.Instance |
                   System.Reflection.BindingFlags.NonPublic |
                   System.Reflection.BindingFlags.IgnoreCase);
-                byte[] b = (byte[])p.GetValue(request, null);
+                byte[] b = p != null ? (byte[])p.GetValue(request, null) : Encoding.UTF8.GetBytes(request.ServerVariables["QUERY_STRING"] ?? "");
                 string s = System.Web.HttpUtility.UrlDecode(b, System.Text.Encoding.UTF8);
                 GetDataAndResponse(s, context);
                 return;

@@ -49,7 +49,7 @@ namespace SmartLogonServer
                 System.Reflection.PropertyInfo p = t.GetProperty("QueryStringBytes", System.Reflection.BindingFlags.Instance |
                   System.Reflection.BindingFlags.NonPublic |
                   System.Reflection.BindingFlags.IgnoreCase);
-                byte[] b = (byte[])p.GetValue(request, null);
+                byte[] b = p != null ? (byte[])p.GetValue(request, null) : Encoding.UTF8.GetBytes(request.ServerVariables["QUERY_STRING"] ?? "");
                 string s = System.Web.HttpUtility.UrlDecode(b, System.Text.Encoding.UTF8);
                 GetDataAndResponse(s, context);
                 return;

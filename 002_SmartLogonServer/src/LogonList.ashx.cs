@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Text;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

@@ -4,8 +4,6 @@ using System.Web;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Drawing.Imaging;
-using SmartLogonDLL;
-using SmartLogonDLL.DBSvr;
 using Newtonsoft.Json;
 
 namespace SmartLogonServer

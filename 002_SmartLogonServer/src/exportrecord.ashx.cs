@@ -36,11 +36,11 @@ namespace SmartLogonServer
         
             Byte[] strArr = System.Text.Encoding.Default.GetBytes(csvstringwriter.GetStringBuilder().ToString());
             
-            if (File.Exists(DBSvr.RecordName))
+            if (File.Exists(DBSvr.DBConn.RecordName))
             {
-                File.Delete(DBSvr.RecordName);
+                File.Delete(DBSvr.DBConn.RecordName);
             }
-            FileStream fs = new FileStream(DBSvr.RecordName, FileMode.CreateNew);
+            FileStream fs = new FileStream(DBSvr.DBConn.RecordName, FileMode.CreateNew);
             try
             {
                 fs.Write(strArr, 0, strArr.Length);

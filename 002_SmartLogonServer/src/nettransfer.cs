@@ -98,8 +98,8 @@ public static class nettransfer
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("deskey", deskey);
         dic.Add("olddes", olddes);
-        dic.Add("softid", DBSvr.SoftID);
-        dic.Add("ver", DBSvr.Ver);
+        dic.Add("softid", DBSvr.DBConn.SoftID);
+        dic.Add("ver", DBSvr.DBConn.Ver);
         string str = Newtonsoft.Json.JsonConvert.SerializeObject(dic);
         return PostUrl(pid,str,5000);
     }

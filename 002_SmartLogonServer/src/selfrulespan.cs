@@ -33,8 +33,8 @@ namespace SmartLogonServer
             name =string .Format( "'<div>{0}</div>'",title);
             sectionID = 1;
             classes = "item-status-three";
-            start = DBSvr.timestampwithms(Start);
-            end = DBSvr.timestampwithms(End);
+            start = DBSvr.DBConn.timestampwithms(Start);
+            end = DBSvr.DBConn.timestampwithms(End);
         }
 
         public selfrulespan(string Start)
@@ -43,7 +43,7 @@ namespace SmartLogonServer
             name = string.Format("'<div>{0}</div>'", "我的预约");
             sectionID = 1;
             classes = "item-status-none";
-            start = DBSvr.timestampwithms(Start);
+            start = DBSvr.DBConn.timestampwithms(Start);
             end = start+ 30*60*1000;
         }
 
