@@ -1,0 +1,1 @@
+<%@ Application Inherits="SmartLogonServer.Global" Language="C#" %>

@@ -1,0 +1,35 @@
+-- 智能卡登录网站的数据库（SQLite）。网站启动时若数据库文件不存在，按本文件新建。
+
+-- 系统参数（键值）
+CREATE TABLE SysParam (ParamKey TEXT PRIMARY KEY, ParamValue TEXT);
+
+-- 管理员；新装的 admin 密码为 admin
+CREATE TABLE Admin (UserName TEXT PRIMARY KEY COLLATE NOCASE, UserPwd TEXT NOT NULL, GroupName TEXT NOT NULL DEFAULT '10000A');
+INSERT INTO Admin (UserName, UserPwd, GroupName) VALUES ('admin', 'admin', '10000A');
+
+-- 卡组
+CREATE TABLE CardGroup (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardGroupName TEXT NOT NULL UNIQUE, GroupMemo TEXT, GroupOrder INTEGER DEFAULT 100,
+  GroupName TEXT, UserName TEXT);
+
+-- 卡；持卡人以卡号登录，密码 CardPwd（新卡为卡号）
+CREATE TABLE Card (CardNo TEXT PRIMARY KEY, CardHolderName TEXT, CardHolderPhone TEXT, CardHolderID TEXT, CardHolderAddr TEXT,
+  CardGroupID INTEGER DEFAULT 0, OtherName TEXT, OtherPwd TEXT, CardPwd TEXT, GroupName TEXT, UserName TEXT, CreateTime TEXT);
+
+-- 计算机组
+CREATE TABLE PCGroup (ID INTEGER PRIMARY KEY AUTOINCREMENT, PCGroupName TEXT NOT NULL UNIQUE, GroupMemo TEXT, GroupOrder INTEGER DEFAULT 100,
+  GroupName TEXT, UserName TEXT);
+
+-- 受管计算机
+CREATE TABLE Computer (ComputerID TEXT PRIMARY KEY, PCDomain TEXT, ComputerGroup TEXT, ComputerName TEXT, ComputerUserName TEXT,
+  ComputerUserPwd TEXT, ComputerDomain TEXT, ComputerMemo TEXT, PCGroupID INTEGER DEFAULT 0, UserName TEXT,
+  OutOfTime INTEGER DEFAULT 0, OutOfCard INTEGER DEFAULT 0, LogonUIImage TEXT, LogonUIText1 TEXT, LogonUIText2 TEXT, LogonUIShowEdit INTEGER DEFAULT 0,
+  RuleID INTEGER DEFAULT 0, RuleDays INTEGER DEFAULT 0, NeedCheck INTEGER DEFAULT 0, CodeLogon INTEGER DEFAULT 0, BookStatus INTEGER DEFAULT 0,
+  CreateTime TEXT);
+
+-- 计算机上的卡：TransStatus 0 待下发，1 已下发，2 待删除
+CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, AccessMode TEXT DEFAULT '0', CardValid TEXT,
+  Time11a TEXT, Time11b TEXT, Time12a TEXT, Time12b TEXT, Time21a TEXT, Time21b TEXT, Time22a TEXT, Time22b TEXT,
+  Time31a TEXT, Time31b TEXT, Time32a TEXT, Time32b TEXT, Time41a TEXT, Time41b TEXT, Time42a TEXT, Time42b TEXT,
+  Time51a TEXT, Time51b TEXT, Time52a TEXT, Time52b TEXT, Time61a TEXT, Time61b TEXT, Time62a TEXT, Time62b TEXT,
+  Time71a TEXT, Time71b TEXT, Time72a TEXT, Time72b TEXT, CardConfig TEXT, TransStatus INTEGER DEFAULT 0, UserName TEXT, UpdateTime TEXT,
+  PRIMARY KEY (ComputerID, CardNo));
