@@ -23,8 +23,21 @@ namespace DBSvr
         public static DataTable ComputerCard_SelectGroup(string username, string groupname, string computerid, string keystr, out int count, int limit, int offset) { throw new NotImplementedException(); }
         public static bool ComputerCard_TransferOK(string computerid, string cardno) { throw new NotImplementedException(); }
         public static bool ComputerCard_UpdateAll(string computerid) { throw new NotImplementedException(); }
-        public static bool ComputerCard_UpdateCardInfo(string cardno) { throw new NotImplementedException(); }
-        public static bool ComputerCard_WaitForDel(string cardno) { throw new NotImplementedException(); }
+        /// <summary>
+        /// 卡资料改了：该卡在各计算机上的记录（待删除的除外）重新待下发
+        /// </summary>
+        public static bool ComputerCard_UpdateCardInfo(string cardno)
+        {
+            return Done("update ComputerCard set TransStatus=0 where CardNo=@p0 and TransStatus<>2", cardno);
+        }
+
+        /// <summary>
+        /// 卡已删除：该卡在各计算机上的记录都待删除
+        /// </summary>
+        public static bool ComputerCard_WaitForDel(string cardno)
+        {
+            return Done("update ComputerCard set TransStatus=2 where CardNo=@p0", cardno);
+        }
         public static bool ComputerCard_WaitForDel(string computerid, string cardno) { throw new NotImplementedException(); }
         public static int GetCountCard() { throw new NotImplementedException(); }
         public static int GetCountComputer() { throw new NotImplementedException(); }
