@@ -23,7 +23,7 @@ namespace SmartLogonServer.Tests
         {
             run = Path.Combine(Path.GetTempPath(), "smartlogon-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(run);
-            DBSvr.DBConn.DBFile = Path.Combine(run, "test.db");
+            Environment.SetEnvironmentVariable("SMARTLOGON_DB", Path.Combine(run, "test.db"));
             int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             Start("", port);
@@ -48,7 +48,6 @@ namespace SmartLogonServer.Tests
             psi.EnvironmentVariables["PORT"] = port.ToString();
             psi.EnvironmentVariables["FCGI_PORT"] = FreePort().ToString();
             psi.EnvironmentVariables["RUN_DIR"] = run;
-            psi.EnvironmentVariables["SMARTLOGON_DB"] = DBSvr.DBConn.DBFile;
             Process.Start(psi).WaitForExit();
         }
 
