@@ -7,7 +7,6 @@ namespace DBSvr
 {
     public static partial class DBConn
     {
-        public static bool Computer_Add(string computerid, string pcGroup, string computerName, string winUser, string pcDomain, string pcPwd, string groupID) { throw new NotImplementedException(); }
         public static bool Computer_AddEdit(string computerid, string pcdomain, string group, string computername, string username1, string pwd, string domain, string memo, int pcgroup, string username) { throw new NotImplementedException(); }
         public static bool Computer_AddNew(string computerid, string pcdomain, string group, string computername, string username1, string pwd, string domain, string memo, int pcgroup, string username) { throw new NotImplementedException(); }
         public static bool Computer_Delete(string computerid) { throw new NotImplementedException(); }
@@ -19,7 +18,6 @@ namespace DBSvr
         public static DataTable Computer_GetTopRecord(string username, string groupname, string pccode, string name, string memo, string pcgroup, out int count, int limit, int offset) { throw new NotImplementedException(); }
         public static bool Computer_LockEdit(string computerid, string outoftime, string outofcard) { throw new NotImplementedException(); }
         public static bool Computer_UIEdit(string computerid, string img, string text1, string text2, int showEdit) { throw new NotImplementedException(); }
-        public static bool Computer_UpdatePCGroup(string computerid, string groupid) { throw new NotImplementedException(); }
         public static bool ComputerBand_AddMainpc(string computerid) { throw new NotImplementedException(); }
         public static bool ComputerBand_Addsubpc(string computerid, string subids) { throw new NotImplementedException(); }
         public static bool ComputerBand_DeleteMainpc(string computerid) { throw new NotImplementedException(); }
@@ -31,12 +29,10 @@ namespace DBSvr
         public static bool PCGroup_Delete(int id) { throw new NotImplementedException(); }
         public static bool PCGroup_Edit(int id, string pcgroupname, string groupmemo, int groupOrder, string groupname, string username) { throw new NotImplementedException(); }
         public static DataTable PCGroup_GetTopRecord(string username, string groupname, out int count, int limit, int offset) { throw new NotImplementedException(); }
-        public static int GetpcGroupID(string computerid) { throw new NotImplementedException(); }
-        public static string GetPCGroupJSON() { throw new NotImplementedException(); }
-        public static bool GetComputerLockInfo(string computerid, out int outoftime, out int outofcard, out string img, out string text1, out string text2, out string showedit) { throw new NotImplementedException(); }
         public static bool SetCard_AdAuth(string user, string pwd) { throw new NotImplementedException(); }
         public static bool GetCard_AdAuth(out string user, out string pwd) { throw new NotImplementedException(); }
         public static string SysParam_Get(string key, string defaultValue) { throw new NotImplementedException(); }
         public static bool SysParam_Save(string key, string value) { throw new NotImplementedException(); }
+        public static bool ComputerCard_Copyto(string computerid, string[] others, string username) { throw new NotImplementedException(); }
     }
 }

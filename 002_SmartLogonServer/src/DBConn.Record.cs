@@ -8,7 +8,12 @@ namespace DBSvr
     public static partial class DBConn
     {
         public static string RecordName = "";
-        public static bool Record_AddNew(string cardNo, string cardholder, string computerid, string computerName, string winUser, string domain, string logonTime, string logoutTime, string totalmins, string logonResult, string logonType, string groupID) { throw new NotImplementedException(); }
+        public static bool Record_AddNew(string cardNo, string cardholder, string computerid, string computerName, string winUser, string domain, string logonTime, string logoutTime, string totalmins, string logonResult, string logonType, string groupID)
+        {
+            return Done("insert into Record (CardNo, CardHolderName, ComputerID, ComputerName, ComputerWinUser, ComputerDomain, LogonTime, LogoutTime, TotalTime, LogonResult, ActionType, PCGroupID)"
+                + " values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)",
+                cardNo, cardholder, computerid, computerName, winUser, domain, logonTime, logoutTime, ToInt(totalmins), logonResult, logonType, groupID);
+        }
         public static int Record_GetMaxID() { throw new NotImplementedException(); }
         public static DataTable Record_GetRecord(string groupname, string start, string end, string pccode, string name, string holdername, string cardno, string type, string pcgroup, string cardgroup, out int count, int limit, int offset) { throw new NotImplementedException(); }
         public static DataTable Record_GetRecordbyID(int id) { throw new NotImplementedException(); }

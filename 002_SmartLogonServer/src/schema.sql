@@ -33,3 +33,8 @@ CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, Acces
   Time51a TEXT, Time51b TEXT, Time52a TEXT, Time52b TEXT, Time61a TEXT, Time61b TEXT, Time62a TEXT, Time62b TEXT,
   Time71a TEXT, Time71b TEXT, Time72a TEXT, Time72b TEXT, CardConfig TEXT, TransStatus INTEGER DEFAULT 0, UserName TEXT, UpdateTime TEXT,
   PRIMARY KEY (ComputerID, CardNo));
+
+-- 登录记录（受管计算机经 TranferDataSvr 的 uprow 上传）
+CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHolderName TEXT, ComputerID TEXT, ComputerName TEXT,
+  ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
+  ActionType TEXT, PCGroupID TEXT);
