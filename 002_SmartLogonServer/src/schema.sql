@@ -38,3 +38,14 @@ CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, Acces
 CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHolderName TEXT, ComputerID TEXT, ComputerName TEXT,
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
+
+-- 预约规则与预约
+-- 预约规则：SelectMode 预约方式，Span 时段长（分钟），StartTime/EndTime 每天的起止时间（HH:mm）；Sat/Sun 为 1 时周六/周日不可预约；
+-- ExceptDates 不可预约的日期，WhiteDates 仍可预约的日期（yyyy-MM-dd，逗号分隔）；ShareStart/ShareEnd 共享（可预约）的日期段，空为不限
+CREATE TABLE BookingRule (ID INTEGER PRIMARY KEY AUTOINCREMENT, RuleName TEXT NOT NULL, SelectMode TEXT, Span TEXT, StartTime TEXT, EndTime TEXT,
+  Sat INTEGER DEFAULT 0, Sun INTEGER DEFAULT 0, ExceptDates TEXT DEFAULT '', WhiteDates TEXT DEFAULT '', ShareStart TEXT DEFAULT '', ShareEnd TEXT DEFAULT '');
+-- 规则的时段：RuleStat 0 可预约，1 独占（只由管理员预约）
+CREATE TABLE RuleSpan (RuleID INTEGER NOT NULL, RuleIndex INTEGER NOT NULL, RuleStart TEXT, RuleEnd TEXT, RuleStat INTEGER DEFAULT 0, PRIMARY KEY (RuleID, RuleIndex));
+-- 预约：Status 0 待审核，1 已预约，2 已取消，3 未通过；StartTime/EndTime 为 yyyy-MM-dd HH:mm
+CREATE TABLE Booking (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, ComputerID TEXT, BookingDate TEXT, TimespanID INTEGER, TimeSpanIndex INTEGER,
+  StartTime TEXT, EndTime TEXT, Status INTEGER, BookingCode TEXT, UserName TEXT, CheckUser TEXT, CreateTime TEXT);

@@ -1,0 +1,23 @@
+<%@ Page Language="C#" Inherits="SmartLogonServer.CardBook" %>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8" /><title>代持卡人预约</title><script src="js/site.js"></script></head>
+<body>
+<!-- #include file="nav.inc" -->
+<h2>代持卡人预约</h2>
+<form data-post="getspan.ashx">
+<p>计算机 <input name="deviceid" /> 日期 <input name="date" value="<%= GetDateNow() %>" /> <button type="button" onclick="formPost(this.form)">查看时段</button></p>
+<p>时段（status 0 可预约，1 已被预约，2 独占，3 不可预约）：<span class="msg"></span></p>
+</form>
+<form data-post="bookingsave.ashx">
+<p>卡号 <input name="cardno" /> 计算机 <input name="deviceid" /> 日期 <input name="date" value="<%= GetDateNow() %>" />
+规则 <input name="timeid" size="4" /> 序号 <input name="timeindex" size="4" /> 开始 <input name="timestart" size="5" /> 结束 <input name="timeend" size="5" />
+<button type="button" onclick="formPost(this.form)">按时段预约</button> <span class="msg"></span></p>
+</form>
+<form data-post="bookingsave.ashx">
+<p>卡号 <input name="cardno" /> 计算机 <input name="deviceid" /> 从 <input name="startdate" value="<%= GetDateNow() %>" /> <input name="starttime" size="5" />
+到 <input name="enddate" value="<%= GetDateNow() %>" /> <input name="endtime" size="5" />
+<button type="button" onclick="formPost(this.form)">按日期时间预约</button> <span class="msg"></span></p>
+</form>
+</body>
+</html>
