@@ -38,3 +38,9 @@ CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, Acces
 CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHolderName TEXT, ComputerID TEXT, ComputerName TEXT,
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
+
+-- 授权参数（pid、key、des、begin、end、eva、sta、setup），与 SysParam 分开，系统参数页改不到；
+-- 新装在建库（首次启动）时得到 pid 与 DES 密钥 key，并从当天起试用 30 天
+CREATE TABLE Register (ParamKey TEXT PRIMARY KEY, ParamValue TEXT);
+INSERT INTO Register (ParamKey, ParamValue) VALUES ('pid', lower(hex(randomblob(16)))), ('key', upper(hex(randomblob(4)))), ('des', ''),
+  ('setup', date('now','localtime')), ('begin', date('now','localtime')), ('end', date('now','localtime','+30 days')), ('eva', '1'), ('sta', '0');
