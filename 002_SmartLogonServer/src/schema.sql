@@ -39,6 +39,12 @@ CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHold
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
 
+-- 授权参数（pid、key、des、begin、end、eva、sta、setup），与 SysParam 分开，系统参数页改不到；
+-- 新装在建库（首次启动）时得到 pid 与 DES 密钥 key，并从当天起试用 30 天
+CREATE TABLE Register (ParamKey TEXT PRIMARY KEY, ParamValue TEXT);
+INSERT INTO Register (ParamKey, ParamValue) VALUES ('pid', lower(hex(randomblob(16)))), ('key', upper(hex(randomblob(4)))), ('des', ''),
+  ('setup', date('now','localtime')), ('begin', date('now','localtime')), ('end', date('now','localtime','+30 days')), ('eva', '1'), ('sta', '0');
+
 -- 预约规则与预约
 -- 预约规则：SelectMode 预约方式，Span 时段长（分钟），StartTime/EndTime 每天的起止时间（HH:mm）；Sat/Sun 为 1 时周六/周日不可预约；
 -- ExceptDates 不可预约的日期，WhiteDates 仍可预约的日期（yyyy-MM-dd，逗号分隔）；ShareStart/ShareEnd 共享（可预约）的日期段，空为不限
