@@ -12,7 +12,7 @@ namespace SmartLogonServer
 {
     public class ComputerUIEdit : HttpBase
     {
-        public static string ImageFileName=AppDomain.CurrentDomain.BaseDirectory+"Images\\";
+        public static string ImageFileName=AppDomain.CurrentDomain.BaseDirectory+"Images/";
 
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {

@@ -38,3 +38,6 @@ CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, Acces
 CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHolderName TEXT, ComputerID TEXT, ComputerName TEXT,
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
+
+-- 计算机绑定：主机一行（MainID 为空），副机一行（MainID 为主机）；一台计算机只在一处
+CREATE TABLE ComputerBand (ComputerID TEXT PRIMARY KEY, MainID TEXT NOT NULL DEFAULT '');
