@@ -39,6 +39,9 @@ CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHold
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
 
+-- 计算机绑定：主机一行（MainID 为空），副机一行（MainID 为主机）；一台计算机只在一处
+CREATE TABLE ComputerBand (ComputerID TEXT PRIMARY KEY, MainID TEXT NOT NULL DEFAULT '');
+
 -- 授权参数（pid、key、des、begin、end、eva、sta、setup），与 SysParam 分开，系统参数页改不到；
 -- 新装在建库（首次启动）时得到 pid 与 DES 密钥 key，并从当天起试用 30 天
 CREATE TABLE Register (ParamKey TEXT PRIMARY KEY, ParamValue TEXT);
