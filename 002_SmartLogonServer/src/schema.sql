@@ -38,3 +38,8 @@ CREATE TABLE ComputerCard (ComputerID TEXT NOT NULL, CardNo TEXT NOT NULL, Acces
 CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHolderName TEXT, ComputerID TEXT, ComputerName TEXT,
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
+
+-- 新闻：网页新闻（PushTop 1 为置顶）、客户端新闻，及客户端新闻发往的计算机
+CREATE TABLE WebNews (ID INTEGER PRIMARY KEY AUTOINCREMENT, Title TEXT, Content TEXT, UserName TEXT, CreateTime TEXT, PushTop INTEGER DEFAULT 0);
+CREATE TABLE ClientNews (ID INTEGER PRIMARY KEY AUTOINCREMENT, Title TEXT, Content TEXT, UserName TEXT, CreateTime TEXT);
+CREATE TABLE NewsComputer (NewsID INTEGER NOT NULL, ComputerID TEXT NOT NULL, PRIMARY KEY (NewsID, ComputerID));
