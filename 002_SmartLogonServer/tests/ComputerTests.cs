@@ -38,37 +38,37 @@ namespace SmartLogonServer.Tests
         public void PCGroupsAreAddedEditedAndDeleted()
         {
             HttpClient c = site.Admin();
-            Assert.Contains("true", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "T4-Room", "GroupMemo", "m", "GroupOrder", "3"));
-            Assert.Contains("false", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "T4-Room"));
-            string id = PCGroupID(c, "T4-Room");
-            Assert.Contains("true", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "true", "ID", id, "PCGroupName", "T4-Room2", "GroupOrder", "4"));
-            Assert.Contains("T4-Room2", SiteFixture.Get(c, "PCGroup.ashx"));
+            Assert.Contains("true", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TF-Room", "GroupMemo", "m", "GroupOrder", "3"));
+            Assert.Contains("false", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TF-Room"));
+            string id = PCGroupID(c, "TF-Room");
+            Assert.Contains("true", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "true", "ID", id, "PCGroupName", "TF-Room2", "GroupOrder", "4"));
+            Assert.Contains("TF-Room2", SiteFixture.Get(c, "PCGroup.ashx"));
             Assert.Contains("true", SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "delete", "ID", id));
-            Assert.DoesNotContain("T4-Room2", SiteFixture.Get(c, "PCGroup.ashx"));
+            Assert.DoesNotContain("TF-Room2", SiteFixture.Get(c, "PCGroup.ashx"));
         }
 
         [Fact]
         public void ComputersAreAddedSearchedByEveryFilterEditedAndDeleted()
         {
             HttpClient c = site.Admin();
-            SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "T4-Lab");
-            SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "T4-Office");
-            string lab = PCGroupID(c, "T4-Lab"), office = PCGroupID(c, "T4-Office");
+            SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TF-Lab");
+            SiteFixture.Post(c, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TF-Office");
+            string lab = PCGroupID(c, "TF-Lab"), office = PCGroupID(c, "TF-Office");
             Assert.Contains("true", AddPC(c, "S-1", "Lab one", "front", lab));
             Assert.Contains("true", AddPC(c, "S-2", "Lab two", "back", lab));
             Assert.Contains("true", AddPC(c, "S-3", "Office", "boss", office));
             Assert.Contains("false", AddPC(c, "S-1", "dup", "", lab));
 
             Assert.Equal(3, (int)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pccode\":\"S-\",\"limit\":10,\"offset\":0}"))["total"]);
-            Assert.Equal(2, (int)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pcgroup\":\"T4-Lab\"}"))["total"]);
-            Assert.Equal("S-3", (string)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pcgroup\":\"" + office + "\"}"))["rows"].Single()["ComputerID"]);
+            Assert.Equal(2, (int)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pcgroup\":\"TF-Lab\"}"))["total"]);
+            Assert.Equal("S-3", (string)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pccode\":\"S-\",\"pcgroup\":\"" + office + "\"}"))["rows"].Single()["ComputerID"]);
             Assert.Equal("S-2", (string)JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"name\":\"Lab\",\"memo\":\"back\"}"))["rows"].Single()["ComputerID"]);
 
             // 修改后，该计算机上的卡（待删除的除外）重新待下发
             DBSvr.DBConn.Execute("insert into ComputerCard (ComputerID, CardNo, TransStatus) values ('S-1','S-K1',1), ('S-1','S-K2',2)");
             Assert.Contains("true", SiteFixture.Post(c, "ComputerEdit.aspx", "Edit", "True", "ComputerID", "S-1", "ComputerName", "Renamed", "PCGroupID", office, "ComputerUserName", "u2"));
             JToken row = JObject.Parse(SiteFixture.Get(c, "Computer.aspx", "{\"pccode\":\"S-1\"}"))["rows"][0];
-            Assert.Equal("Renamed|T4-Office|u2", row["ComputerName"] + "|" + row["PCGroupName"] + "|" + row["ComputerUserName"]);
+            Assert.Equal("Renamed|TF-Office|u2", row["ComputerName"] + "|" + row["PCGroupName"] + "|" + row["ComputerUserName"]);
             Assert.Equal("0,2", string.Join(",", DBSvr.DBConn.Query("select TransStatus from ComputerCard where ComputerID='S-1' order by CardNo").Rows.Cast<DataRow>().Select(r => r[0])));
 
             // 删除计算机也删除它的卡记录和绑定
