@@ -18,5 +18,10 @@
 <p><button type="button" onclick="formPost(this.form, 'False')">新增</button> <button type="button" onclick="formPost(this.form, 'True')">修改</button>
 <button type="button" onclick="formPost(this.form, 'delete')">删除</button> <span class="msg"></span></p>
 </form>
+<form action="getupfile.ashx" method="post" enctype="multipart/form-data" target="importresult">
+<p>从 Excel 导入 <input type="file" name="file_data" accept=".xls" /> 卡号格式 <select name="cardformat"><option value="1">十进制</option><option value="2">十进制（字节反序）</option>
+<option value="3">十六进制</option><option value="4">十六进制（字节反序）</option></select> <button>导入</button></p>
+</form>
+<iframe name="importresult" width="800" height="60"></iframe>
 </body>
 </html>
