@@ -20,7 +20,7 @@ namespace SmartLogonServer
 
 public static class nettransfer
 {
-    public static string URL = "http://www.booking-vendor.example/srm/linkme.ashx";
+    public static string URL = Environment.GetEnvironmentVariable("LICENCE_URL") ?? System.Configuration.ConfigurationManager.AppSettings["LicenceURL"];
 
    
 
