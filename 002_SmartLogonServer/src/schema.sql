@@ -39,6 +39,11 @@ CREATE TABLE Record (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardNo TEXT, CardHold
   ComputerWinUser TEXT, ComputerDomain TEXT, LogonTime TEXT, LogoutTime TEXT, TotalTime INTEGER DEFAULT 0, LogonResult TEXT,
   ActionType TEXT, PCGroupID TEXT);
 
+-- 新闻：网页新闻（PushTop 1 为置顶）、客户端新闻，及客户端新闻发往的计算机
+CREATE TABLE WebNews (ID INTEGER PRIMARY KEY AUTOINCREMENT, Title TEXT, Content TEXT, UserName TEXT, CreateTime TEXT, PushTop INTEGER DEFAULT 0);
+CREATE TABLE ClientNews (ID INTEGER PRIMARY KEY AUTOINCREMENT, Title TEXT, Content TEXT, UserName TEXT, CreateTime TEXT);
+CREATE TABLE NewsComputer (NewsID INTEGER NOT NULL, ComputerID TEXT NOT NULL, PRIMARY KEY (NewsID, ComputerID));
+
 -- 计算机绑定：主机一行（MainID 为空），副机一行（MainID 为主机）；一台计算机只在一处
 CREATE TABLE ComputerBand (ComputerID TEXT PRIMARY KEY, MainID TEXT NOT NULL DEFAULT '');
 
