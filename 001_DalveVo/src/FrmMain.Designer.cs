@@ -22,6 +22,10 @@ namespace DalveVo
 
         #region Windows 窗体设计器生成的代码
 
+        /// <summary>
+        /// 设计器支持所需的方法 - 不要修改
+        /// 使用代码编辑器修改此方法的内容。
+        /// </summary>
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
@@ -31,7 +35,6 @@ namespace DalveVo
             this.mnshowmain = new System.Windows.Forms.ToolStripMenuItem();
             this.mnExit = new System.Windows.Forms.ToolStripMenuItem();
             this.lvSvr = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
             this.lbStatus = new System.Windows.Forms.Label();
             this.pop1.SuspendLayout();
             this.SuspendLayout();
@@ -78,20 +81,10 @@ namespace DalveVo
             this.lvSvr.TabIndex = 1;
             this.lvSvr.Text = "读卡器管理运行中";
             // 
-            // label2
-            // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(38, 117);
-            this.label2.Margin = new System.Windows.Forms.Padding(5, 0, 5, 0);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(129, 20);
-            this.label2.TabIndex = 2;
-            this.label2.Text = "读卡器状态：";
-            // 
             // lbStatus
             // 
             this.lbStatus.AutoSize = true;
-            this.lbStatus.Location = new System.Drawing.Point(159, 117);
+            this.lbStatus.Location = new System.Drawing.Point(49, 112);
             this.lbStatus.Margin = new System.Windows.Forms.Padding(5, 0, 5, 0);
             this.lbStatus.Name = "lbStatus";
             this.lbStatus.Size = new System.Drawing.Size(69, 20);
@@ -104,7 +97,6 @@ namespace DalveVo
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(388, 265);
             this.Controls.Add(this.lbStatus);
-            this.Controls.Add(this.label2);
             this.Controls.Add(this.lvSvr);
             this.Font = new System.Drawing.Font("宋体", 15F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
@@ -127,7 +119,6 @@ namespace DalveVo
         private System.Windows.Forms.ToolStripMenuItem mnshowmain;
         private System.Windows.Forms.ToolStripMenuItem mnExit;
         private System.Windows.Forms.Label lvSvr;
-        private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label lbStatus;
     }
 }

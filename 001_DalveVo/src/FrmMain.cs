@@ -12,51 +12,109 @@ namespace DalveVo
 {
     public partial class FrmMain : Form
     {
+        /// <summary>
+        /// 后台监视usb插拔
+        /// </summary>
         const int WM_DEVICECHANGE = 537;
         const Int32 DBT_DEVICEARRIVAL = 0x8000; // 有设备插入
         const Int32 DBT_DEVICEREMOVECOMPLETE = 0x8004;  // 有设备移除
 
-        WebSocketServer WSServer;
+        /// <summary>
+        /// Stays null when the NetworkHelper constructor throws, which is why FormClosing checks it
+        /// before setting the end flag.
+        /// </summary>
+        private NetworkHelper WSServer;
         int WSServerPort = 15232;
+
+
+        private string SoftStaOK;
+        private string SoftStaFail;
+        private string ReaderOK;
+        private string ReaderFail;
+        private string FormTxt;
+        private string strExit;
+        private string strMain;
+
+
+        /// <summary>
+        /// Must run before the constructor copies these fields into the form and tray controls,
+        /// whose designer texts they replace.
+        /// </summary>
+        private void IntialChinese()
+        {
+            FormTxt = "智能卡登录网络版读卡插件";
+            SoftStaOK = "读卡插件运行中";
+            SoftStaFail = "读卡插件运行失败";
+            ReaderOK = "读卡器已连接";
+            ReaderFail = "读卡器未连接";
+            strMain = "主界面";
+            strExit = "退出";
+        }
+
+        private void InitialEnglish()
+        {
+            FormTxt = "Smart Card Computer Logon System Reader Plugin";
+            SoftStaOK = "Reader Plugin is running";
+            SoftStaFail = "Reader Plugin Fail";
+            ReaderOK = "Reader Connected";
+            ReaderFail = "Reader Not Connected";
+            strMain = "Main Form";
+            strExit = "Exit";
+        }
+
 
         public FrmMain()
         {
             InitializeComponent();
+            IntialChinese();
+            this.Text = FormTxt;
+            NC.BalloonTipText = FormTxt;
+            NC.Text = FormTxt;
+            mnshowmain.Text = strMain;
+            mnExit.Text = strExit;
+
+            // The service label is set only here, from CreateWSServer's return, and nothing shown
+            // updates it afterwards.
             // A false result only changes the label; the form still opens and the reader status is
             // still shown.
             if(CreateWSServer(WSServerPort))
             {
-                lvSvr.Text = "读卡器管理运行中";
+                lvSvr.Text = SoftStaOK;
             }
             else
             {
-                lvSvr.Text = "读卡器管理运行失败";
+                lvSvr.Text = SoftStaFail;
             }
             // GetReaderOn opens and then frees the USB reader, so this check does not keep the
             // device open.
-            if (ReaderController.GetReaderOn())
+            if (RfidReaderBase.GetReaderOn())
             {
-                lbStatus.Text = "已连接";
+                lbStatus.Text = ReaderOK;
             }
             else
             {
-                lbStatus.Text = "未连接";
-            }        
+                lbStatus.Text = ReaderFail;
+            }
         }
 
+        /// <summary>
+        /// A user close is cancelled and the form hidden, so the process keeps serving from the
+        /// tray; Application.Exit arrives with another close reason and takes the end-flag branch.
+        /// </summary>
         private void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
                 this.Hide();
-                return;
             }
             else
             {
-                WSServer.isEndService = true;
+                if(WSServer != null)
+                    WSServer.isEndService = true;
             }
         }
+
         private void NC_Click(object sender, EventArgs e)
         {
             this.Show();
@@ -82,7 +140,7 @@ namespace DalveVo
             {
                 // Only an exception from the constructor returns false; StartServer runs outside
                 // the try, so its exceptions are not caught here.
-                this.WSServer = new WebSocketServer(Port);
+                WSServer = new NetworkHelper(Port);
                 WSServer.isEndService = false;
             }
             catch
@@ -105,20 +163,20 @@ namespace DalveVo
                 // Every device-change subtype triggers a probe, so plugging in unrelated devices
                 // also refreshes the label.
                 case WM_DEVICECHANGE:
-                    if (ReaderController.GetReaderOn())
+                    if (RfidReaderBase.GetReaderOn())
                     {
                         // WndProc already runs on the UI thread, so Invoke runs the label update
                         // synchronously.
                         this.Invoke(new Action(delegate
                         {
-                            lbStatus.Text = "已连接";
+                            lbStatus.Text = ReaderOK;
                         }));
                     }
                     else
                     {
                         this.Invoke(new Action(delegate
                         {
-                            lbStatus.Text = "未连接";
+                            lbStatus.Text = ReaderFail;
                         }));
                     }
                     break;

@@ -75,18 +75,18 @@ namespace DalveVo
             LastByte[0] = 0xFF;
 
 
-            Handshake = "HTTP/1.1 101 Web Socket Protocol Handshake" + Environment.NewLine
-                + "Upgrade: WebSocket" + Environment.NewLine
-                + "Connection: Upgrade" + Environment.NewLine
-                + "Sec-WebSocket-Origin: {0}" + Environment.NewLine
-                + "Sec-WebSocket-Location: ws://{1}/MIREVIKReader" + Environment.NewLine
-                + Environment.NewLine;
+            Handshake = "HTTP/1.1 101 Web Socket Protocol Handshake" + "\r\n"
+                + "Upgrade: WebSocket" + "\r\n"
+                + "Connection: Upgrade" + "\r\n"
+                + "Sec-WebSocket-Origin: {0}" + "\r\n"
+                + "Sec-WebSocket-Location: ws://{1}/MIREVIKReader" + "\r\n"
+                + "\r\n";
 
-            New_Handshake = "HTTP/1.1 101 Switching Protocols" + Environment.NewLine
-                + "Upgrade: WebSocket" + Environment.NewLine
-                + "Connection: Upgrade" + Environment.NewLine
-                + "Sec-WebSocket-Accept: {0}" + Environment.NewLine
-                + Environment.NewLine;
+            New_Handshake = "HTTP/1.1 101 Switching Protocols" + "\r\n"
+                + "Upgrade: WebSocket" + "\r\n"
+                + "Connection: Upgrade" + "\r\n"
+                + "Sec-WebSocket-Accept: {0}" + "\r\n"
+                + "\r\n";
 
             //Start queue handler
             threadExeTask = new Thread(new ThreadStart(ExeTask));
@@ -747,7 +747,7 @@ namespace DalveVo
             {
                 isDataMasked = true;
 
-                var request = req.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                var request = req.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 var firstLine = "";
                 foreach (string currentLine in request)
                 {
@@ -766,7 +766,7 @@ namespace DalveVo
             else// hise version
             {
                 String rh = uTF8.GetString(receivedDataBuffer, 0, read - 8);
-                var request = rh.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                var request = rh.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 // Store part of the secure key as bytes because the length is unknown until we read all lines
                 string origin = null;
                 string location = NetworkHelper.getLocalmachineIPAddress() + ":" + port.ToString();

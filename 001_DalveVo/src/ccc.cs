@@ -4,8 +4,7 @@
  * offers probing, antenna, buzzer and SAM helpers. CardCommands extends it with parameter parsing
  * and with contactless, CPU, NTAG and low-frequency card operations. Card-fetch methods such as
  * GetM1CardNo call GetRFIDReader themselves and leave the reader open, so later block, key or
- * value calls use the same ReaderID until FreeRFIDReader. HexConverter turns hex text into bytes
- * and back for keys, data and IDs.
+ * value calls use the same ReaderID until FreeRFIDReader.
  */
 using System.Net.NetworkInformation;
 using System.Threading;
@@ -714,80 +713,6 @@ namespace DalveVo
                 }
             }
             return true;
-        }
-    }
-    //下个类
-    internal class HexConverter
-    {
-        /// <summary>
-        /// 将十六进制字符串转化为Byte数组
-        /// </summary>
-        /// <param name="hexStr"></param>
-        /// <param name="HexArr"></param>
-        /// <returns></returns>
-        public static int StrToHex(string hexStr, byte[] HexArr)
-        {
-            // Converts two characters per byte, up to HexArr.Length bytes, and ignores an odd
-            // final character. It returns the number of bytes written; for example "A1B2" gives
-            // {0xA1, 0xB2} and returns 2. A non-hex pair returns 0, but bytes already written stay
-            // in HexArr.
-            int hexStrLen = hexStr.Length / 2;
-            int i;
-
-            try
-            {
-                for (i = 0; i < hexStrLen; i++)
-                {
-                    if (i >= HexArr.Length)
-                    {
-                        break;
-                    }
-
-                    HexArr[i] = Convert.ToByte((hexStr.Substring(i * 2, 2)), 16); //将2位16进制的字符串转换成一个字节。
-                }
-            }
-            catch
-            {
-                i = 0;
-            }
-            return i;
-        }
-
-        /// <summary>
-        /// 将byte数组转成字符串
-        /// </summary>
-        /// <param name="HexArr"></param>
-        /// <param name="LenofByte">byte数组的长度</param>
-        /// <returns></returns>
-        public static string HexToStr(byte[] HexArr, int LenofByte)
-        {
-            string sOutHex = "";
-            // LenofByte must not exceed the array length. Each byte becomes two uppercase hex
-            // digits, so {0x0A, 0xFF} with length 2 gives "0AFF".
-            for (int i = 0; i < LenofByte; i++)
-            {
-                sOutHex += HexArr[i].ToString("X2");
-            }
-            return sOutHex;
-        }
-        /// <summary>
-        /// 将byte二维数组转换成字符串
-        /// </summary>
-        /// <param name="HexArr"></param>
-        /// <returns></returns>
-        public static string HexToStr(byte[,] HexArr)
-        {
-            string sOutHex = "";
-
-            // Rows are joined in order with no separators, so a 2×2 array gives 8 characters.
-            for (int i = 0; i < HexArr.GetLength(0); i++)
-            {
-                for (int j = 0; j < HexArr.GetLength(1); j++)
-                {
-                    sOutHex += HexArr[i, j].ToString("X2");
-                }
-            }
-            return sOutHex;
         }
     }
 
