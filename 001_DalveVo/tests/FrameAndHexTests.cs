@@ -1,0 +1,33 @@
+using DalveVo;
+using Xunit;
+
+public class FrameAndHexTests
+{
+    [Fact]
+    public void EncodesTextFrames()
+    {
+        Assert.Equal(new byte[] { 0x81, 2, (byte)'h', (byte)'i' }, new WebSocketFrame("hi").GetBytes());
+        byte[] b = new WebSocketFrame(new string('a', 300)).GetBytes();
+        Assert.Equal(new byte[] { 0x81, 126, 1, 44 }, new[] { b[0], b[1], b[2], b[3] });
+        Assert.Equal(304, b.Length);
+    }
+
+    [Fact]
+    public void DecodesMaskedFrame()
+    {
+        byte[] b = { 0x81, 0x82, 1, 2, 3, 4, (byte)('o' ^ 1), (byte)('k' ^ 2) };
+        Assert.Equal("ok", new WebSocketFrame(b).Text);
+        b[0] = 0x82;
+        Assert.Equal("", new WebSocketFrame(b).Text);
+    }
+
+    [Fact]
+    public void ConvertsHex()
+    {
+        byte[] b = new byte[4];
+        Assert.Equal(2, HexConverter.StrToHex("0aFF", b));
+        Assert.Equal("0AFF0000", HexConverter.HexToStr(b, 4));
+        Assert.Equal(1, HexConverter.StrToHex("ABC", b));
+        Assert.Equal(0, HexConverter.StrToHex("ZZ", b));
+    }
+}
