@@ -53,11 +53,25 @@ namespace DalveVo
                 conn.ConnectionSocket = listener.AcceptSocket();
                 conn.DataReceived += new WebSocketConnection.DataReceivedEventHandler(DataReceived);
                 conn.Disconnected += new WebSocketConnection.DisconnectedEventHandler(Disconnected);
-                // ManageHandshake从AsyncState取得读到的字节数
                 conn.ConnectionSocket.BeginReceive(conn.receivedDataBuffer, 0, conn.receivedDataBuffer.Length, SocketFlags.None,
-                    ar => conn.ManageHandshake(new Task(o => { }, conn.ConnectionSocket.EndReceive(ar))), null);
+                    ar => Handshake(conn, ar), null);
             }
             listener.Stop();
+        }
+
+        /// <summary>
+        /// ManageHandshake从AsyncState取得读到的字节数；接收出错时停止该连接
+        /// </summary>
+        private void Handshake(WebSocketConnection conn, IAsyncResult ar)
+        {
+            try
+            {
+                conn.ManageHandshake(new Task(o => { }, conn.ConnectionSocket.EndReceive(ar)));
+            }
+            catch
+            {
+                conn.Stop();
+            }
         }
 
         /// <summary>
