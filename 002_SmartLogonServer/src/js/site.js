@@ -38,13 +38,13 @@ function formPost(form, edit) {
         });
     return false;
 }
-// 由读卡插件（ws://127.0.0.1:15232）读卡号填入 input
+// 由读卡插件（ws://127.0.0.1:15232）读卡号填入 input：发 FunctionID 0（读卡号），答 FunctionID␟Result␟UID␟ReaderID␟CardNo...
 function readCard(input) {
     var ws = new WebSocket('ws://127.0.0.1:15232');
-    ws.onopen = function () { ws.send(READ_CARD_COMMAND); };
+    ws.onopen = function () { ws.send(['0', '1', '1', '0'].join('\uFFFA')); };
     ws.onmessage = function (e) {
         var f = e.data.split('\uFFFA');
-        if (Number(f[READ_CARD_RESULT]) >= 0) { input.value = f[READ_CARD_NUMBER]; }
+        if (Number(f[1]) >= 0) { input.value = f[4]; }
         ws.close();
     };
 }
