@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="SmartLogonServer.login" %>
 <!DOCTYPE html>
 <html>
-<head><meta charset="utf-8" /><title>智能卡登录管理 - 登录</title><link rel="stylesheet" href="site.css" /></head>
+<head><meta charset="utf-8" /><title>智能卡登录管理 - 登录</title></head>
 <body>
   <h2>智能卡登录管理</h2>
   <form method="post" action="login.aspx">
