@@ -9,18 +9,13 @@ namespace DBSvr
     {
         public static bool ComputerCard_Add(string computerid, string[] cards, string username, string accessmode) { throw new NotImplementedException(); }
         public static bool ComputerCard_AddGroup(string computerid, string[] groups, string username, string accessmode) { throw new NotImplementedException(); }
-        public static bool ComputerCard_Del(string computerid, string cardno) { throw new NotImplementedException(); }
         public static bool ComputerCard_EditAccessMode(string computerid, string cardno, string accessmode) { throw new NotImplementedException(); }
         public static bool ComputerCard_EditTime(string computerid, string cardno, string username, string timeinfo, string cardconfig, string accessmode) { throw new NotImplementedException(); }
-        public static string ComputerCard_GetCardList(string computerid, bool all) { throw new NotImplementedException(); }
-        public static string ComputerCard_GetCardListForDel(string computerid) { throw new NotImplementedException(); }
         public static DataTable ComputerCard_GetCards(string computerid) { throw new NotImplementedException(); }
         public static DataTable ComputerCard_GetComputers(string username, string groupname, string pccode, string name, string memo, string pcgroup, out int count, int limit, int offset) { throw new NotImplementedException(); }
         public static DataTable ComputerCard_GetOneCard(string computerid, string cardno) { throw new NotImplementedException(); }
-        public static string ComputerCard_GetOneCardInfomation(string computerid, string cardno, out string cardholder) { throw new NotImplementedException(); }
         public static DataTable ComputerCard_SelectCards(string username, string groupname, string computerid, string keystr, out int count, int limit, int offset) { throw new NotImplementedException(); }
         public static DataTable ComputerCard_SelectGroup(string username, string groupname, string computerid, string keystr, out int count, int limit, int offset) { throw new NotImplementedException(); }
-        public static bool ComputerCard_TransferOK(string computerid, string cardno) { throw new NotImplementedException(); }
         /// <summary>
         /// 计算机资料改了：该计算机上的卡（待删除的除外）重新待下发
         /// </summary>
@@ -50,15 +45,6 @@ namespace DBSvr
         public static int GetCountWaitforDelete() { throw new NotImplementedException(); }
         public static int GetCountWaitforTransfer() { throw new NotImplementedException(); }
         public static bool GetCardLogonInfo(string cardno, out string user, out string domainOrPwd) { throw new NotImplementedException(); }
-        public static bool GetCardLogonInfo(string cardno, out string lastTime) { throw new NotImplementedException(); }
         public static bool GetComputerLogonInfo(string computerid, string accessmode, out string user, out string second, out string third) { throw new NotImplementedException(); }
-        public static bool GetCard_AdAccess(string cardno, out string user, out string pwd) { throw new NotImplementedException(); }
-        public static bool UpdateCard_AdAccess(string cardno, string user, string pwd) { throw new NotImplementedException(); }
-        public static bool GetUserGroup(string username, out string groupname) { throw new NotImplementedException(); }
-        public static bool Computer_Add(string computerid, string pcGroup, string computerName, string winUser, string pcDomain, string pcPwd, string groupID) { throw new NotImplementedException(); }
-        public static bool Computer_UpdatePCGroup(string computerid, string groupid) { throw new NotImplementedException(); }
-        public static int GetpcGroupID(string computerid) { throw new NotImplementedException(); }
-        public static string GetPCGroupJSON() { throw new NotImplementedException(); }
-        public static bool GetComputerLockInfo(string computerid, out int outoftime, out int outofcard, out string img, out string text1, out string text2, out string showedit) { throw new NotImplementedException(); }
     }
 }
