@@ -31,7 +31,7 @@ namespace SmartLogonServer
             string computerDomain = GetParam("ComputerDomain");
             string computerMemo = GetParam("ComputerMemo");
             string computerDevID = GetParam("ComputerDeviceID");
-            string GroupID = GetParam("ComputerDeviceID");
+            string GroupID = GetParam("PCGroupID");
             int group = 0;
             int.TryParse(GroupID, out group);
 

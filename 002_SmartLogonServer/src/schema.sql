@@ -11,9 +11,10 @@ INSERT INTO Admin (UserName, UserPwd, GroupName) VALUES ('admin', 'admin', '1000
 CREATE TABLE CardGroup (ID INTEGER PRIMARY KEY AUTOINCREMENT, CardGroupName TEXT NOT NULL UNIQUE, GroupMemo TEXT, GroupOrder INTEGER DEFAULT 100,
   GroupName TEXT, UserName TEXT);
 
--- 卡；持卡人以卡号登录，密码 CardPwd（新卡为卡号）
+-- 卡；持卡人以卡号登录，密码 CardPwd（新卡为卡号）；OtherName/OtherPwd 为卡的 AD 帐号，PwdTime 为其密码上次改动的时间
 CREATE TABLE Card (CardNo TEXT PRIMARY KEY, CardHolderName TEXT, CardHolderPhone TEXT, CardHolderID TEXT, CardHolderAddr TEXT,
-  CardGroupID INTEGER DEFAULT 0, OtherName TEXT, OtherPwd TEXT, CardPwd TEXT, GroupName TEXT, UserName TEXT, CreateTime TEXT);
+  CardGroupID INTEGER DEFAULT 0, OtherName TEXT, OtherPwd TEXT, CardPwd TEXT, GroupName TEXT, UserName TEXT, CreateTime TEXT,
+  PwdTime TEXT);
 
 -- 计算机组
 CREATE TABLE PCGroup (ID INTEGER PRIMARY KEY AUTOINCREMENT, PCGroupName TEXT NOT NULL UNIQUE, GroupMemo TEXT, GroupOrder INTEGER DEFAULT 100,
