@@ -109,10 +109,7 @@ namespace DBSvr
         /// </summary>
         public static bool GetCard_AdAccess(string cardno, out string user, out string pwd)
         {
-            DataTable dt = Query("select OtherName, OtherPwd from Card where CardNo=@p0", cardno);
-            user = dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0]["OtherName"]) : "";
-            pwd = dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0]["OtherPwd"]) : "";
-            return dt.Rows.Count > 0;
+            return GetCardLogonInfo(cardno, out user, out pwd);
         }
 
         /// <summary>
