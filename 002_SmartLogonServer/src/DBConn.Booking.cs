@@ -21,7 +21,7 @@ namespace DBSvr
 
         public static bool Rules_Add(string rulename, string selectmode, string span, string starttime, string endtime)
         {
-            return !string.IsNullOrEmpty(rulename) && Done("insert into BookingRule (RuleName, SelectMode, Span, StartTime, EndTime) values (@p0, @p1, @p2, @p3, @p4)", rulename, selectmode, span, starttime, endtime)
+            return Done("insert into BookingRule (RuleName, SelectMode, Span, StartTime, EndTime) values (@p0, @p1, @p2, @p3, @p4)", rulename, selectmode, span, starttime, endtime)
                 && RuleSpans(Convert.ToInt32(Scalar("select max(ID) from BookingRule")), span, starttime, endtime);
         }
 

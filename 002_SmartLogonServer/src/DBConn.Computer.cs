@@ -10,7 +10,7 @@ namespace DBSvr
     {
         public static bool Computer_AddNew(string computerid, string pcdomain, string group, string computername, string username1, string pwd, string domain, string memo, int pcgroup, string username)
         {
-            return !string.IsNullOrEmpty(computerid) && Done("insert into Computer (ComputerID, PCDomain, ComputerGroup, ComputerName, ComputerUserName, ComputerUserPwd, ComputerDomain, ComputerMemo, PCGroupID, UserName, CreateTime)"
+            return Done("insert into Computer (ComputerID, PCDomain, ComputerGroup, ComputerName, ComputerUserName, ComputerUserPwd, ComputerDomain, ComputerMemo, PCGroupID, UserName, CreateTime)"
                 + " values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, datetime('now','localtime'))",
                 computerid, pcdomain, group, computername, username1, pwd, domain, memo, pcgroup, username);
         }
@@ -153,12 +153,12 @@ namespace DBSvr
 
         public static bool PCGroup_AddNew(string pcgroupname, string groupmemo, int groupOrder, string groupname, string username)
         {
-            return !string.IsNullOrEmpty(pcgroupname) && Done("insert into PCGroup (PCGroupName, GroupMemo, GroupOrder, GroupName, UserName) values (@p0, @p1, @p2, @p3, @p4)", pcgroupname, groupmemo, groupOrder, groupname, username);
+            return Done("insert into PCGroup (PCGroupName, GroupMemo, GroupOrder, GroupName, UserName) values (@p0, @p1, @p2, @p3, @p4)", pcgroupname, groupmemo, groupOrder, groupname, username);
         }
 
         public static bool PCGroup_Edit(int id, string pcgroupname, string groupmemo, int groupOrder, string groupname, string username)
         {
-            return !string.IsNullOrEmpty(pcgroupname) && Done("update PCGroup set PCGroupName=@p1, GroupMemo=@p2, GroupOrder=@p3, GroupName=@p4, UserName=@p5 where ID=@p0", id, pcgroupname, groupmemo, groupOrder, groupname, username);
+            return Done("update PCGroup set PCGroupName=@p1, GroupMemo=@p2, GroupOrder=@p3, GroupName=@p4, UserName=@p5 where ID=@p0", id, pcgroupname, groupmemo, groupOrder, groupname, username);
         }
 
         public static bool PCGroup_Delete(int id)
@@ -171,7 +171,7 @@ namespace DBSvr
         /// </summary>
         public static bool SetCard_AdAuth(string user, string pwd)
         {
-            return !string.IsNullOrEmpty(user) && SysParam_Save("ADUser", user) && SysParam_Save("ADPwd", pwd);
+            return SysParam_Save("ADUser", user) && SysParam_Save("ADPwd", pwd);
         }
 
         public static bool GetCard_AdAuth(out string user, out string pwd)
@@ -188,7 +188,7 @@ namespace DBSvr
 
         public static bool SysParam_Save(string key, string value)
         {
-            return !string.IsNullOrEmpty(key) && Done("insert or replace into SysParam (ParamKey, ParamValue) values (@p0, @p1)", key, value);
+            return Done("insert or replace into SysParam (ParamKey, ParamValue) values (@p0, @p1)", key, value);
         }
     }
 }

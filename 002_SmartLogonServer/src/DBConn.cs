@@ -123,12 +123,12 @@ namespace DBSvr
 
         public static bool adminAddnew(string user, string pwd)
         {
-            return !string.IsNullOrEmpty(user) && !string.IsNullOrEmpty(pwd) && Done("insert into Admin (UserName, UserPwd) values (@p0, @p1)", user, pwd);
+            return Done("insert into Admin (UserName, UserPwd) values (@p0, @p1)", user, pwd);
         }
 
         public static bool adminChangePwd(string user, string pwd)
         {
-            return !string.IsNullOrEmpty(pwd) && Done("update Admin set UserPwd=@p1 where UserName=@p0", user, pwd);
+            return Done("update Admin set UserPwd=@p1 where UserName=@p0", user, pwd);
         }
 
         public static bool adminDel(string user)
@@ -146,10 +146,6 @@ namespace DBSvr
         /// </summary>
         public static bool UserChangePwd(string user, string oldpwd, string newpwd)
         {
-            if (string.IsNullOrEmpty(newpwd))
-            {
-                return false;
-            }
             return Done("update Admin set UserPwd=@p2 where UserName=@p0 and UserPwd=@p1", user, oldpwd, newpwd)
                 || Done("update Card set CardPwd=@p2 where CardNo=@p0 and CardPwd=@p1", user, oldpwd, newpwd);
         }
@@ -164,7 +160,7 @@ namespace DBSvr
 
         public static bool Card_AddNew(string cardno, string holder, string phone, string idcard, string addr, string groupname, string username, string cardgroup, string othername, string otherpwd)
         {
-            return !string.IsNullOrEmpty(cardno) && Done("insert into Card (CardNo, CardHolderName, CardHolderPhone, CardHolderID, CardHolderAddr, GroupName, UserName, CardGroupID, OtherName, OtherPwd, CardPwd, CreateTime)"
+            return Done("insert into Card (CardNo, CardHolderName, CardHolderPhone, CardHolderID, CardHolderAddr, GroupName, UserName, CardGroupID, OtherName, OtherPwd, CardPwd, CreateTime)"
                 + " values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p0, datetime('now','localtime'))",
                 cardno, holder, phone, idcard, addr, groupname, username, ToInt(cardgroup), othername, otherpwd);
         }
@@ -188,12 +184,12 @@ namespace DBSvr
 
         public static bool CardGroup_AddNew(string name, string memo, int order, string groupname, string username)
         {
-            return !string.IsNullOrEmpty(name) && Done("insert into CardGroup (CardGroupName, GroupMemo, GroupOrder, GroupName, UserName) values (@p0, @p1, @p2, @p3, @p4)", name, memo, order, groupname, username);
+            return Done("insert into CardGroup (CardGroupName, GroupMemo, GroupOrder, GroupName, UserName) values (@p0, @p1, @p2, @p3, @p4)", name, memo, order, groupname, username);
         }
 
         public static bool CardGroup_Edit(int id, string name, string memo, int order, string groupname, string username)
         {
-            return !string.IsNullOrEmpty(name) && Done("update CardGroup set CardGroupName=@p1, GroupMemo=@p2, GroupOrder=@p3, GroupName=@p4, UserName=@p5 where ID=@p0", id, name, memo, order, groupname, username);
+            return Done("update CardGroup set CardGroupName=@p1, GroupMemo=@p2, GroupOrder=@p3, GroupName=@p4, UserName=@p5 where ID=@p0", id, name, memo, order, groupname, username);
         }
 
         public static bool CardGroup_Delete(int id)

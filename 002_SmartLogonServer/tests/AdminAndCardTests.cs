@@ -45,25 +45,13 @@ namespace SmartLogonServer.Tests
             Assert.Equal(1, (int)found["total"]);
             Assert.Equal("Staff", (string)found["rows"][0]["CardGroupName"]);
             Assert.Equal(1, (int)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardgroup\":\"Staff\"}"))["total"]);
+            Assert.Equal("C002", (string)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardno\":\"C00\",\"limit\":1,\"offset\":1}"))["rows"].Single()["CardNo"]);
 
             Assert.Contains("true", SiteFixture.Post(c, "CardEdit.aspx", "Edit", "True", "CardNo", "C002", "CardHolderName", "王五", "CardHolderPhone", "333", "CardGroupID", staff));
             Assert.Equal("王五", (string)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"phone\":\"333\"}"))["rows"][0]["CardHolderName"]);
 
             Assert.Contains("true", SiteFixture.Post(c, "CardEdit.aspx", "Edit", "delete", "CardNo", "C002"));
             Assert.Equal(0, (int)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardno\":\"C002\"}"))["total"]);
-        }
-
-        [Fact]
-        public void CardListIsPagedByLimitAndOffset()
-        {
-            HttpClient c = site.Admin();
-            for (int i = 0; i < 3; i++)
-            {
-                SiteFixture.Post(c, "CardEdit.aspx", "Edit", "False", "CardNo", "P00" + i, "CardGroupID", "0");
-            }
-            JObject page = JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardno\":\"P00\",\"limit\":2,\"offset\":2}"));
-            Assert.Equal(3, (int)page["total"]);
-            Assert.Equal("P002", (string)page["rows"].Single()["CardNo"]);
         }
 
         [Fact]

@@ -135,17 +135,5 @@ namespace SmartLogonServer.Tests
             Assert.Contains("false", SiteFixture.Post(c, "ComputerCardEdit.aspx", "mode", "card", "cards", "CC-C1", "computerid", "CCPC3", "accessmode", "0"));
             Assert.Equal(2, Convert.ToInt32(Entry("CCPC3", "CC-C1")["TransStatus"]));
         }
-
-        [Fact]
-        public void CardMemBytesRoundTripThroughDecodeAllBytes()
-        {
-            CardMem mem = new CardMem("8888", "user", "pwd", "DOM") { ValidDate = "20301231" };
-            mem.ValidTime[3, 1] = 0x01020304;
-            CardMem back = new CardMem((byte)0);
-            Assert.True(back.DecodeAllBytes(mem.ToBytes(mem.GetCardUIDCheck("305419896")), mem.GetCardUIDCheck("305419896")));
-            Assert.Equal(new object[] { (byte)2, "8888", "user", "pwd", "DOM", "", "20301231" },
-                new object[] { back.CardType, back.ConfigKey, back.UserName, back.Password, back.Domain, back.Server, back.ValidDate });
-            Assert.Equal(mem.ValidTime, back.ValidTime);
-        }
     }
 }

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -150,9 +151,12 @@ namespace SmartLogonServer.Tests
         {
             HttpClient c = site.Admin();
             Assert.Contains("true", SiteFixture.Post(c, "ADAuthEdit.ashx", "userold", @"corp\svc", "userpwd1", "s3cret"));
-            string user, pwd;
-            Assert.True(DBSvr.DBConn.GetCard_AdAuth(out user, out pwd));
-            Assert.Equal(@"corp\svc|s3cret", user + "|" + pwd);
+            // 受管计算机以 GetCardAD.ashx 的 GetAD 读回
+            HttpRequestMessage m = new HttpRequestMessage(HttpMethod.Post, "GetCardAD.ashx") { Content = new StringContent("{\"Mode\":\"GetAD\"}") };
+            m.Headers.Add("TimeStamp", "20261218110000");
+            m.Headers.Add("CHK", Convert.ToBase64String(Encoding.ASCII.GetBytes("SL20261218110000")));
+            JObject ad = JObject.Parse(site.Client().SendAsync(m).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(@"corp\svc|s3cret", (string)ad["UserName"] + "|" + (string)ad["Pwd"]);
 
             JObject p = JObject.Parse(SiteFixture.Post(c, "getsysparam.ashx", "get", "1"));
             Assert.Equal("MIREVIK", (string)p["line2"]);

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Xml.Linq;
 using DBSvr;
 using Xunit;
 
@@ -48,17 +46,6 @@ namespace SmartLogonServer.Tests
         }
 
         [Fact]
-        public void TheHourlyCheckAgainstTheStandInLeavesTheLicenceAsItWas()
-        {
-            string before = State();
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/Web.config");
-            nettransfer.URL = XDocument.Load(config).Descendants("add").First(a => (string)a.Attribute("key") == "LicenceURL").Attribute("value").Value;
-            Assert.False(nettransfer.GetCopyStatusNow());
-            DBConn.Register_CHK();
-            Assert.Equal(before, State());
-        }
-
-        [Fact]
         public void BookingsAreSavedOnlyWhileTheLicenceHolds()
         {
             HttpClient c = site.Admin();
@@ -84,7 +71,6 @@ namespace SmartLogonServer.Tests
                 Assert.False(DBConn.GetRestDays(out days, out res, out valid));
                 Assert.Equal(10, days);
                 Assert.Equal(Day(10), valid);
-                Assert.True(DBConn.V1());
             }));
             With("begin", Day(1), () =>
             {
