@@ -28,7 +28,15 @@
 <form data-post="ComputerCardEditAccessMode.ashx"><p>计算机 <input name="ComputerID" /> 卡号 <input name="CardNo" />
 登录方式 <select name="AccessMode"><option value="0">计算机帐号</option><option value="1">卡的帐号</option></select>
 <button type="button" onclick="formPost(this.form)">改登录方式</button> <span class="msg"></span></p></form>
-<form id="timeform" data-post="CardTime.ashx"><p>计算机 <input name="ComputerID" /> 卡号 <input name="CardNo" /> 登录方式 <input name="AccessMode" value="0" /> 有效期 <input name="CardValid" value="2099-12-31" /></p>
+<script>
+// 由 GetCardConfig.ashx 读回卡的有效期和 7×2 时段（答 CardValid、Time11a...），填入时段表单（VTime11a...）；没存的填默认值
+function readConfig(form) {
+    fetch('GetCardConfig.ashx', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams(new FormData(form)) }).then(json).then(function (cfg) {
+        Object.keys(cfg).forEach(function (k) { var e = form.elements[k] || form.elements['V' + k]; if (e) { e.value = cfg[k] == null ? e.defaultValue : cfg[k]; } });
+    });
+}
+</script>
+<form id="timeform" data-post="CardTime.ashx" data-fill="readConfig"><p>计算机 <input name="ComputerID" /> 卡号 <input name="CardNo" /> 登录方式 <input name="AccessMode" value="0" /> 有效期 <input name="CardValid" value="2099-12-31" /></p>
 <table border="1"><thead><tr><th>天</th><th>时段 1</th><th>时段 2</th></tr></thead><tbody>
 <tr><td>1</td><td><input name="VTime11a" value="00:00" size="5" /> - <input name="VTime11b" value="23:59" size="5" /></td><td><input name="VTime12a" value="00:00" size="5" /> - <input name="VTime12b" value="23:59" size="5" /></td></tr>
 <tr><td>2</td><td><input name="VTime21a" value="00:00" size="5" /> - <input name="VTime21b" value="23:59" size="5" /></td><td><input name="VTime22a" value="00:00" size="5" /> - <input name="VTime22b" value="23:59" size="5" /></td></tr>
@@ -38,9 +46,7 @@
 <tr><td>6</td><td><input name="VTime61a" value="00:00" size="5" /> - <input name="VTime61b" value="23:59" size="5" /></td><td><input name="VTime62a" value="00:00" size="5" /> - <input name="VTime62b" value="23:59" size="5" /></td></tr>
 <tr><td>7</td><td><input name="VTime71a" value="00:00" size="5" /> - <input name="VTime71b" value="23:59" size="5" /></td><td><input name="VTime72a" value="00:00" size="5" /> - <input name="VTime72b" value="23:59" size="5" /></td></tr>
 </tbody></table>
-<p><button type="button" onclick="formPost(this.form)">保存时段</button> <span class="msg"></span></p></form>
-<form data-post="GetCardConfig.ashx"><p>计算机 <input name="computerid" /> 卡号 <input name="cardno" />
-<button type="button" onclick="formPost(this.form)">读取时段</button> <span class="msg"></span></p></form>
+<p><button type="button" onclick="formPost(this.form)">保存时段</button> <button type="button" onclick="readConfig(this.form)">读取时段</button> <span class="msg"></span></p></form>
 <form data-post="ComputerCardDel.aspx"><p>计算机 <input name="ComputerID" /> 卡号 <input name="Card" />
 <button type="button" onclick="formPost(this.form)">从计算机上删除</button> <span class="msg"></span></p></form>
 </body>

@@ -5,7 +5,7 @@ using DBSvr;
 namespace SmartLogonServer
 {
     /// <summary>
-    /// 登录：先按管理员核对，再按持卡人（卡号）核对，然后打开相应的页面
+    /// 登录：打开（GET）时结束原会话（Logout 转到这里）；提交时先按管理员核对，再按持卡人（卡号）核对，然后打开相应的页面
     /// </summary>
     public class login : Page
     {
@@ -14,6 +14,7 @@ namespace SmartLogonServer
         {
             if (Request.HttpMethod != "POST")
             {
+                Session.Abandon();
                 return;
             }
             string user = Request.Form["user"];

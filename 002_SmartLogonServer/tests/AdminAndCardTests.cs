@@ -19,6 +19,8 @@ namespace SmartLogonServer.Tests
             Assert.Equal("/CardManage.aspx", location);
             Assert.Contains("admin", SiteFixture.Get(admin, "adminmanage.ashx"));
             Assert.Contains("/login.aspx", admin.GetAsync("Logout.aspx").Result.Headers.Location.ToString());
+            admin.GetAsync("login.aspx").Wait();
+            Assert.Equal("", SiteFixture.Get(admin, "adminmanage.ashx"));
 
             HttpClient wrong = site.Login("admin", "nope", out location);
             Assert.Null(location);

@@ -1,9 +1,11 @@
 // 所有页面共用：列表按查询串（JSON 对象，后接 &_=时间）向列表处理程序取数据，表单以 POST 提交给编辑处理程序。
+// 处理程序答空时即没有行
+function json(r) { return r.text().then(function (t) { return t ? JSON.parse(t) : []; }); }
 function listLoad(table) {
     var q = { limit: table.dataset.limit || 0, offset: 0 };
     document.querySelectorAll('form[data-search="' + table.id + '"] [name]').forEach(function (e) { q[e.name] = e.value; });
     fetch(table.dataset.list + '?' + encodeURIComponent(JSON.stringify(q)) + '&_=' + Date.now(), { credentials: 'same-origin' })
-        .then(function (r) { return r.json(); }).then(function (data) {
+        .then(json).then(function (data) {
             var rows = data.rows || data, cols = table.dataset.cols.split(','), body = table.tBodies[0];
             body.innerHTML = '';
             rows.forEach(function (row) {
@@ -19,11 +21,12 @@ function formFill(formId, row) {
     var form = document.getElementById(formId);
     if (!form) { return; }
     Object.keys(row).forEach(function (k) { if (form.elements[k] && form.elements[k].type != 'hidden') { form.elements[k].value = row[k] == null ? '' : row[k]; } });
+    if (form.dataset.fill) { window[form.dataset.fill](form); }
 }
 function listReload() {
     document.querySelectorAll('table[data-list]').forEach(listLoad);
     document.querySelectorAll('select[data-list]').forEach(function (sel) {
-        fetch(sel.dataset.list + '?{}&_=' + Date.now(), { credentials: 'same-origin' }).then(function (r) { return r.json(); }).then(function (data) {
+        fetch(sel.dataset.list + '?{}&_=' + Date.now(), { credentials: 'same-origin' }).then(json).then(function (data) {
             var v = sel.dataset.value, t = sel.dataset.text;
             sel.innerHTML = '<option value="0"></option>' + (data.rows || data).map(function (row) { return '<option value="' + row[v] + '">' + row[t] + '</option>'; }).join('');
         });
