@@ -110,6 +110,8 @@ namespace DalveVo
             }
             else
             {
+                // the tray icon goes now, not in a finalizer after the X11 driver has shut down
+                NC.Visible = false;
                 if(WSServer != null)
                     WSServer.isEndService = true;
             }

@@ -56,5 +56,6 @@ public class FrmMainTests
         NetworkHelper svr = (NetworkHelper)Field(f, "WSServer");
         Exit(f);
         Assert.True(svr.isEndService);
+        Assert.False(((NotifyIcon)Field(f, "NC")).Visible);
     }
 }

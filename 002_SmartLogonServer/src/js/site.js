@@ -41,13 +41,14 @@ function formPost(form, edit) {
         });
     return false;
 }
-// 由读卡插件（ws://127.0.0.1:15232）读卡号填入 input：发 FunctionID 0（读卡号），答 FunctionID␟Result␟UID␟ReaderID␟CardNo...
+// 由读卡插件（ws://127.0.0.1:15232）读卡号填入 input：发 FunctionID 0（读卡号），答 FunctionID␟Result␟UID␟ReaderID␟CardNo␟strData...；
+// 卡号取 strData（UID 各字节按低位在前的十进制，与 getupfile 导入的卡号同式）
 function readCard(input) {
     var ws = new WebSocket('ws://127.0.0.1:15232');
     ws.onopen = function () { ws.send(['0', '1', '1', '0'].join('\uFFFA')); };
     ws.onmessage = function (e) {
         var f = e.data.split('\uFFFA');
-        if (Number(f[1]) >= 0) { input.value = f[4]; }
+        if (Number(f[1]) >= 0) { input.value = f[5]; }
         ws.close();
     };
 }
