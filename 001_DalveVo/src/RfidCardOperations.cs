@@ -28,7 +28,8 @@ namespace DalveVo
                 // Twelve hex characters make the six-byte key.
                 if (rt.KeyString.Length != 12)      //检查Key合法参数
                     return false;
-                HexConverter.StrToHex(rt.KeyString, Key);
+                if (HexConverter.StrToHex(rt.KeyString, Key) != 6)
+                    return false;
             }
             else if (rt.KeyStringMode == 1)
             {
@@ -59,7 +60,8 @@ namespace DalveVo
             {
                 if (rt.KeyString.Length != 8)      //检查Key合法参数
                     return false;
-                HexConverter.StrToHex(rt.KeyString, Key);
+                if (HexConverter.StrToHex(rt.KeyString, Key) != 4)
+                    return false;
             }
             else
             {
@@ -73,7 +75,8 @@ namespace DalveVo
 
         /// <summary>
         /// Data must hold at least deslength bytes. Text longer than deslength is truncated, and
-        /// shorter input is zero-padded. param[2] == "0" selects hex input.
+        /// shorter input is zero-padded. param[2] == "0" selects hex input; hex that does not
+        /// convert, or is longer than deslength bytes, returns false.
         /// </summary>
         public bool DivideDataParam(ReaderTask rt,byte[] Data, int deslength = 16)
         {
@@ -82,7 +85,10 @@ namespace DalveVo
             byte[] TmpArr = new byte[deslength];
             Array.Clear(TmpArr, 0, deslength);
             if (rt.param[2] == "0")         // Hex 方式
-                HexConverter.StrToHex(ParamTmp, TmpArr);
+            {
+                if (HexConverter.StrToHex(ParamTmp, TmpArr) != ParamTmp.Length / 2)
+                    return false;
+            }
             else                            // ASC方式
             {
                 byte[] bTmp = Encoding.Default.GetBytes(ParamTmp);

@@ -24,11 +24,13 @@ namespace DalveVo
 
         bool IPExist(string IP)
         {
-            Ping pingSender = new Ping();
-            // Waits at most 100 ms, so an unreachable address fails quickly instead of blocking
-            // the TCP connect.
-            PingReply reply = pingSender.Send(IP, 100);
-            return reply.Status == IPStatus.Success;
+            using (Ping pingSender = new Ping())
+            {
+                // Waits at most 100 ms, so an unreachable address fails quickly instead of blocking
+                // the TCP connect.
+                PingReply reply = pingSender.Send(IP, 100);
+                return reply.Status == IPStatus.Success;
+            }
         }
 
         static bool ReaderOnPC = false;
@@ -88,7 +90,11 @@ namespace DalveVo
                 {
                     bSuccessed = (RFIDReader.YW_USBHIDInitial() >= 0);
                     if (bSuccessed)
+                    {
                         bSuccessed = GetReaderModel() == 8;
+                        if (!bSuccessed)
+                            RFIDReader.YW_USBHIDFree();
+                    }
                 }
             }
             if (!bSuccessed)

@@ -518,7 +518,7 @@ namespace DalveVo
                     i++;
                 }
                 DesData = new byte[i * 8];
-                DesData.SetValue(0, 0, i * 8 - 1);
+                Array.Clear(DesData, 0, i * 8);
                 Array.Copy(tmpData, 0, DesData, 0, tmpData.Length);
             }
             return DesData;
@@ -585,6 +585,7 @@ namespace DalveVo
             string message = string.Empty;
             try
             {
+                int received = ConnectionSocket.EndReceive(status);
                 WebSocketFrame frame = new WebSocketFrame(receivedDataBuffer);
                 if (!isDataMasked)
                 {
@@ -616,7 +617,7 @@ namespace DalveVo
                 }
 
                 if ((message.Length == MaxBufferSize && message[0] == Convert.ToChar(0xFFFD)) ||
-                    message.Length == 0)
+                    message.Length == 0 || received == 0)
                 {
                     if (Disconnected != null)
                         Disconnected(this, EventArgs.Empty);
@@ -826,9 +827,18 @@ namespace DalveVo
         /// <param name="status"></param>
         private void HandshakeFinished(IAsyncResult status)
         {
-            ConnectionSocket.EndSend(status);
-            // Now that we have notified the client we can receive
-            ConnectionSocket.BeginReceive(receivedDataBuffer, 0, receivedDataBuffer.Length, SocketFlags.None, new AsyncCallback(Read), null);
+            try
+            {
+                ConnectionSocket.EndSend(status);
+                // Now that we have notified the client we can receive
+                ConnectionSocket.BeginReceive(receivedDataBuffer, 0, receivedDataBuffer.Length, SocketFlags.None, new AsyncCallback(Read), null);
+            }
+            catch (Exception)
+            {
+                if (Disconnected != null)
+                    Disconnected(this, EventArgs.Empty);
+                return;
+            }
             // Let server know someone has connected
             if (NewConnection != null)
                 NewConnection("", EventArgs.Empty);

@@ -30,9 +30,11 @@ namespace DalveVo
         {
             // Sends one ping with a 100 ms timeout, and only a Success reply counts, so a slow or
             // unreachable host makes GetRFIDReader fail before any TCP connect.
-            Ping ppp = new Ping();
-            PingReply res = ppp.Send(IP, 100);
-            return res.Status == IPStatus.Success;
+            using (Ping ppp = new Ping())
+            {
+                PingReply res = ppp.Send(IP, 100);
+                return res.Status == IPStatus.Success;
+            }
         }
 
         /// <summary>
@@ -109,6 +111,10 @@ namespace DalveVo
                     if (retInitial)
                     {
                         retInitial = GetReaderModel() == 8;
+                        if (!retInitial)
+                        {
+                            RFIDReader.YW_USBHIDFree();
+                        }
                     }
                 }
             }
@@ -352,7 +358,10 @@ namespace DalveVo
                     {
                         return false;
                     }
-                    HexConverter.StrToHex(rt.KeyString, Key);
+                    if (HexConverter.StrToHex(rt.KeyString, Key) != 6)
+                    {
+                        return false;
+                    }
                     break;
                 //自然密钥
                 case 1:
@@ -397,7 +406,10 @@ namespace DalveVo
                     {
                         return false;
                     }
-                    HexConverter.StrToHex(rt.KeyString, Key);
+                    if (HexConverter.StrToHex(rt.KeyString, Key) != 4)
+                    {
+                        return false;
+                    }
                     break;
                 //自然密钥
                 default:
@@ -423,7 +435,10 @@ namespace DalveVo
 
             if (rt.param[2] == "0")
             {
-                HexConverter.StrToHex(sData, buffer);
+                if (HexConverter.StrToHex(sData, buffer) != sData.Length / 2)
+                {
+                    return false;
+                }
             }
             else
             {
@@ -434,7 +449,7 @@ namespace DalveVo
             }
 
             Array.Copy(buffer, Data, deslength);
-            // Returns true on every path.
+            // Returns true unless the hex input does not convert or is longer than deslength bytes.
             return true;
         }
 
