@@ -11,7 +11,8 @@ namespace SmartLogonServer
         public override void GetDataAndResponse(string DataFromWeb, HttpContext context)
         {
             int i = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0, i);
+            if (i > 0)
+                DataFromWeb = DataFromWeb.Substring(0, i);
             string offset = "0";
             string limit = "0";
             string cardno = "";

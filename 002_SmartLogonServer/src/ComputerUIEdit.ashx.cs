@@ -49,9 +49,10 @@ namespace SmartLogonServer
 
                         Image imge = Base64ToImage(ImgStr);
 
-                        imge.Save(ImageFileName + computerid + ".bmp", ImageFormat.Bmp);
+                        imge.Save(ImageFileName + Path.GetFileName(computerid) + ".bmp", ImageFormat.Bmp);
+                        imge.Dispose();
 
-                        imgbmp = @"Images\" + computerid + ".bmp";
+                        imgbmp = @"Images\" + Path.GetFileName(computerid) + ".bmp";
                     }
                 }
                 catch

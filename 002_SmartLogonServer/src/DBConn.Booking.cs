@@ -211,9 +211,9 @@ namespace DBSvr
                 cardno, deviceid, date, ruleid, ruleindex, start, end, needcheck ? 0 : stat, bookingcode, username);
         }
 
-        public static bool BookingCancel(string id)
+        public static bool BookingCancel(string id, string cardno)
         {
-            return Done("update Booking set Status=2 where ID=@p0 and Status in (0, 1)", ToInt(id));
+            return Done("update Booking set Status=2 where ID=@p0 and CardNo=@p1 and Status in (0, 1)", ToInt(id), cardno);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace SmartLogonServer
             string strAddr="";
             string strDomainuser="";
             string strDomainpwd="";
-            string strConn = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source =" + pPath + ";Extended Properties='Excel 8.0;HDR=False;IMEX=1'";
+            string strConn = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source =" + pPath + ";Extended Properties='Excel 8.0;HDR=Yes;IMEX=1'";
 
             //通过OLEDB联接连出EXCEL 工作簿
             try
@@ -33,6 +33,7 @@ namespace SmartLogonServer
                 catch (Exception e)
                 {
                     ShowError (e.ToString());
+                    return;
                 }
                 
                 string strExcel = "select * from [Sheet1$]";

@@ -18,6 +18,7 @@ namespace SmartLogonServer
        
         public void ProcessRequest(HttpContext context)
         {
+            if (!"Manage".Equals(context.Session["Mode"])) { return; }
             context.Response.ContentType = "text/json";
             HttpRequest request = context.Request;
             if (request.HttpMethod.Equals(@"post", StringComparison.OrdinalIgnoreCase))
@@ -26,7 +27,7 @@ namespace SmartLogonServer
                 {
                     StreamReader myStreamReader = new StreamReader(request.InputStream);
                     string myStreamContent = myStreamReader.ReadToEnd();
-                    int dataEndIndex = myStreamContent.IndexOf('&');
+                    int dataEndIndex = myStreamContent.LastIndexOf('}') + 1;
                     if (dataEndIndex > 0)
                     {
                         myStreamContent = myStreamContent.Substring(0, dataEndIndex);
@@ -60,7 +61,7 @@ namespace SmartLogonServer
             if(pages==null){return "";}
             if (pages.ContainsKey(key))
             {
-                return pages[key].ToString();
+                return GetStr(pages[key]);
             }
             return "";
         }

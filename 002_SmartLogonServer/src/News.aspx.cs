@@ -35,7 +35,7 @@ namespace SmartLogonServer
         {
             string rs = "";
             if (str.Length == 0) { return ""; }
-            rs = str.Replace("&amp;", "&");
+            rs = str;
 
             rs = rs.Replace("&lt;", "<");
 
@@ -44,6 +44,8 @@ namespace SmartLogonServer
             rs = rs.Replace("&quot;", "\"");
 
             rs = rs.Replace("&#39;", "'");
+
+            rs = rs.Replace("&amp;", "&");
 
             return rs;
         }

@@ -20,7 +20,8 @@ namespace SmartLogonServer
         {
             
             int index = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0, index);
+            if (index > 0)
+                DataFromWeb = DataFromWeb.Substring(0, index);
             string offset = "0";
             string limit = "0";
             string newsid = "";

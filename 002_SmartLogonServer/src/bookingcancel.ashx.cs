@@ -28,7 +28,7 @@ namespace SmartLogonServer
             
 
             string id = context.Request.Params["ID"];
-            result = DBSvr.DBConn.BookingCancel(id);
+            result = DBSvr.DBConn.BookingCancel(id, srccard);
             Dictionary<string, bool> r = new Dictionary<string, bool>();
             r.Add("result", result);
             context.Response.Write(JsonConvert.SerializeObject(r));

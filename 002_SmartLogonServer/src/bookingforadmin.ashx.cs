@@ -19,8 +19,13 @@ namespace SmartLogonServer
 
         public override void GetDataAndResponse(string DataFromWeb, HttpContext context)
         {
+            if (!isAdmin)
+            {
+                return;
+            }
             int indexadd = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0, indexadd);
+            if (indexadd > 0)
+                DataFromWeb = DataFromWeb.Substring(0, indexadd);
             string offset = "0";
             string limit = "0";
             string pccode = "";

@@ -21,7 +21,8 @@ namespace SmartLogonServer
         {
             int indextype = 1;
             int indexadd = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0,indexadd);
+            if (indexadd > 0)
+                DataFromWeb = DataFromWeb.Substring(0,indexadd);
             string offset = "0";
             string limit = "0";
             string startdate = DateTime.Now.AddDays(-30).ToString("yyyy-MM-dd");

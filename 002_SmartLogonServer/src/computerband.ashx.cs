@@ -18,7 +18,8 @@ namespace SmartLogonServer
         public override void GetDataAndResponse(string DataFromWeb, HttpContext context)
         {
             int dataEndIndex = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0, dataEndIndex);
+            if (dataEndIndex > 0)
+                DataFromWeb = DataFromWeb.Substring(0, dataEndIndex);
             string offset = "0";
             string limit = "0";
             int PageOffset = 0;

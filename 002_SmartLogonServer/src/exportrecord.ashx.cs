@@ -25,13 +25,13 @@ namespace SmartLogonServer
             strStartTime = dt_24hoursbefore.ToString("yyyy-MM-dd");
             strEndTime = DateTime.Now.ToString("yyyy-MM-dd");
             string tikctype = "0";
-            strPCCode = context.Request.Params["pccode"].ToString();
-            strPCName = context.Request.Params["name"].ToString();
-            strCardHolder = context.Request.Params["holdername"].ToString();
-            strCardNo = context.Request.Params["cardno"].ToString();
-            strStartTime = context.Request.Params["start"].ToString();
-            strEndTime = context.Request.Params["end"].ToString();
-            tikctype = context.Request.Params["type"].ToString();
+            strPCCode = context.Request.Params["pccode"] ?? strPCCode;
+            strPCName = context.Request.Params["name"] ?? strPCName;
+            strCardHolder = context.Request.Params["holdername"] ?? strCardHolder;
+            strCardNo = context.Request.Params["cardno"] ?? strCardNo;
+            strStartTime = context.Request.Params["start"] ?? strStartTime;
+            strEndTime = context.Request.Params["end"] ?? strEndTime;
+            tikctype = context.Request.Params["type"] ?? tikctype;
             StringWriter csvstringwriter = DBSvr.DBConn.Record_GetRecordToExport(groupname,strStartTime, strEndTime,strPCCode,strPCName,strCardHolder,strCardNo,tikctype);
         
             Byte[] strArr = System.Text.Encoding.Default.GetBytes(csvstringwriter.GetStringBuilder().ToString());

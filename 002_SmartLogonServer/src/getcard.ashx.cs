@@ -88,14 +88,14 @@ namespace SmartLogonServer
                     string pagestr = GetParam("Page");
                     int CountP = 20;
                     int page = 1;
-                    int.TryParse(CountperPage, out CountP);
-                    int.TryParse(pagestr, out page);
+                    if (!int.TryParse(CountperPage, out CountP)) { CountP = 20; }
+                    if (!int.TryParse(pagestr, out page)) { page = 1; }
                     int count = 0;
-                    string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.Card_GetTopRecord(username.ToString(), "", "", "", "", "", out count, CountP, page), count);
+                    string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.Card_GetTopRecord(username.ToString(), "", "", "", "", "", out count, CountP, (page - 1) * CountP), count);
                     StringBuilder getstr = new StringBuilder();
                     getstr.Append(getData);
                     context.Response.Write(getstr.ToString());
-                    break;
+                    return;
                 default:
                     break;
             }

@@ -61,7 +61,7 @@ namespace SmartLogonServer
                     string add_user;
                     string add_domain;
                     string add_pwd;
-                    if (!DBSvr.DBConn.GetComputerLogonInfo(strpccode, strAccess, out add_user, out add_domain, out add_pwd)) return;
+                    if (!DBSvr.DBConn.GetComputerLogonInfo(strpccode, strAccess, out add_user, out add_domain, out add_pwd)) { sdlist.Add("result", "false"); break; }
                     string[] addspans = new string[] { strspan1, strspan2, strspan3, strspan4, strspan5, strspan6, strspan7 };
                     foreach (string addcard in strcardarrary)
                     {
@@ -78,7 +78,7 @@ namespace SmartLogonServer
                             addcm.ValidTime[iday, 2] = 0;
                         }
                         string addbase64 = Convert.ToBase64String(addcm.ToBytes(addcm.GetCardUIDCheck(addcard)));
-                        bRes = DBSvr.DBConn.ComputerCard_EditTime(strpccode, addcard,
+                        bRes &= DBSvr.DBConn.ComputerCard_EditTime(strpccode, addcard,
                          username, addsb.ToString(), addbase64, strAccess);
                     }
                     sdlist.Add("result", bRes ? "true" : "false");
@@ -98,7 +98,7 @@ namespace SmartLogonServer
                     string str_domain;
                     string str_pwd;
                     bRes=DBSvr.DBConn.GetComputerLogonInfo(strpccode,strAccess,out str_user,out str_domain,out str_pwd);
-                    if (!bRes) return;
+                    if (!bRes) { sdlist.Add("result", "false"); break; }
                     foreach (string cardstr in editarrary)
                     {
                         if (strAccess != "0")
@@ -130,7 +130,7 @@ namespace SmartLogonServer
                         cm.ValidTime[6, 2] = 0;
                         byte[] bufin=cm.ToBytes(cm.GetCardUIDCheck(cardstr));
                         string base64=Convert.ToBase64String(bufin);
-                        bRes = DBSvr.DBConn.ComputerCard_EditTime(strpccode, cardstr,
+                        bRes &= DBSvr.DBConn.ComputerCard_EditTime(strpccode, cardstr,
                          username,sb.ToString(),base64, strAccess);
                     }
                     if (bRes)

@@ -55,11 +55,12 @@ namespace SmartLogonServer
 
 
 
+                    allSpans.Sort((a, b) => a.start.CompareTo(b.start));
                     int total = allSpans.Count;
                     for (int i = 1; i < total; i++)
                     {
-                        ulong num = allSpans[i].start - allSpans[i - 1].end;
-                        ulong share = 30 * 60 * 1000;
+                        long num = (long)allSpans[i].start - (long)allSpans[i - 1].end;
+                        long share = 30 * 60 * 1000;
                         if (share <= num)
                         {
                             allSpans.Add(new selfrulespan(allSpans[i - 1].end));

@@ -119,6 +119,10 @@ namespace SmartLogonServer
                         {
                             iCountEdit++; DBSvr.DBConn.ComputerCard_UpdateCardInfo(scardno);
                         }
+                        else
+                        {
+                            iCountFail++;
+                        }
                     }
                     else
                     {
@@ -128,13 +132,14 @@ namespace SmartLogonServer
                 {
                     sImportError = error;
                 });
+                bres = true;
             }
             catch
             {
                 bres = false;
             }
             Dictionary<string, string> dr = new Dictionary<string, string>();
-            bres=string.IsNullOrEmpty(sImportError);
+            bres = bres && string.IsNullOrEmpty(sImportError);
             dr.Add("result", bres.ToString());
             dr.Add("CountNew", iCountNew.ToString());
             dr.Add("CountEdit", iCountEdit.ToString());

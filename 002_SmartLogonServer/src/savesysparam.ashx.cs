@@ -23,6 +23,7 @@ namespace SmartLogonServer
                 string sBitmap2 = sAH.Substring(iH + 7);
                 Image img2 = ComputerUIEdit.Base64ToImage(sBitmap2);
                 img2.Save(ComputerUIEdit.ImageFileName+"logoui.bmp", ImageFormat.Bmp);
+                img2.Dispose();
                 strValue = "Images/logoui.bmp";
             }
             bok = DBSvr.DBConn.SysParam_Save(strKey, strValue);

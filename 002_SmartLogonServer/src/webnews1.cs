@@ -19,7 +19,8 @@ namespace SmartLogonServer
         public override void GetDataAndResponse(string DataFromWeb, HttpContext context)
         {
             int index = DataFromWeb.IndexOf('&');
-            DataFromWeb = DataFromWeb.Substring(0, index);
+            if (index > 0)
+                DataFromWeb = DataFromWeb.Substring(0, index);
              string offset = "0";
             string limit = "0";
             string tab = "";

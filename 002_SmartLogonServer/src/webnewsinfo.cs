@@ -18,7 +18,7 @@ namespace SmartLogonServer
         {
             string title, content;
             string id = context.Request.Params["id"];
-            if (id == null)
+            if (id == null || context.Request.Params["tab"] == null)
                 return;
             string tab = context.Request.Params["tab"].ToString();
             if (tab.Equals("web", StringComparison.OrdinalIgnoreCase))

@@ -48,6 +48,7 @@ namespace SmartLogonServer.Tests
             Assert.Equal("Staff", (string)found["rows"][0]["CardGroupName"]);
             Assert.Equal(1, (int)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardgroup\":\"Staff\"}"))["total"]);
             Assert.Equal("C002", (string)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"cardno\":\"C00\",\"limit\":1,\"offset\":1}"))["rows"].Single()["CardNo"]);
+            Assert.Equal(2, (int)JObject.Parse(c.GetStringAsync("Card.aspx?" + System.Uri.EscapeDataString("{\"cardno\":\"C00\"}")).Result)["total"]);
 
             Assert.Contains("true", SiteFixture.Post(c, "CardEdit.aspx", "Edit", "True", "CardNo", "C002", "CardHolderName", "王五", "CardHolderPhone", "333", "CardGroupID", staff));
             Assert.Equal("王五", (string)JObject.Parse(SiteFixture.Get(c, "Card.aspx", "{\"phone\":\"333\"}"))["rows"][0]["CardHolderName"]);

@@ -95,6 +95,7 @@ namespace SmartLogonServer.Tests
             Assert.Equal(1, (int)mine["rows"][0]["Status"]);
             Assert.Equal(0, (int)JObject.Parse(SiteFixture.Get(h1, "bookingrecord.ashx", "{\"start\":\"2000-01-01\",\"end\":\"2000-12-31\"}"))["total"]);
 
+            Assert.Contains("false", SiteFixture.Post(h2, "bookingcancel.ashx", "ID", (string)mine["rows"][0]["ID"]));
             Assert.Contains("true", SiteFixture.Post(h1, "bookingcancel.ashx", "ID", (string)mine["rows"][0]["ID"]));
             Assert.Contains("false", SiteFixture.Post(h1, "bookingcancel.ashx", "ID", (string)mine["rows"][0]["ID"]));
             Assert.Equal(2, (int)JObject.Parse(SiteFixture.Get(h1, "bookingrecord.ashx", "{}"))["rows"][0]["Status"]);
@@ -121,6 +122,10 @@ namespace SmartLogonServer.Tests
             Assert.Contains("false", SiteFixture.Post(h, "bookingselfsave.ashx", "deviceid", "PC-F", "starttime", day + " 09:00", "endtime", day + " 09:30"));
             Assert.False((bool)Book(h, "PC-F", day, id, "2", "09:00", "10:00")["result"]);
             Assert.Equal(new[] { 1, 1, 0, 0 }, Status(h, "PC-F", day));
+
+            day = Next(DayOfWeek.Thursday);
+            SiteFixture.Post(admin, "RuleExceptDate.ashx", "RuleID", id, "mode", "save", "dates", day, "whites", "");
+            Assert.DoesNotContain(spans(), s => ((string)s["name"]).Contains("我的预约"));
         }
 
         [Fact]
@@ -177,6 +182,8 @@ namespace SmartLogonServer.Tests
 
             JArray waiting = (JArray)JObject.Parse(SiteFixture.Get(admin, "bookingforpass.ashx", "{\"pccode\":\"PC-C\"}"))["rows"];
             Assert.Equal(2, waiting.Count);
+            Assert.Equal("", SiteFixture.Get(h, "bookingforpass.ashx", "{\"pccode\":\"PC-C\"}"));
+            Assert.Equal("", SiteFixture.Get(h, "bookingforadmin.ashx", "{\"pccode\":\"PC-C\"}"));
             Assert.All(waiting, r => Assert.Equal(0, (int)r["Status"]));
             string first = (string)waiting[0]["ID"], second = (string)waiting[1]["ID"];
             Assert.Equal("", SiteFixture.Post(h, "bookingpass.ashx", "ID", first, "pass", "1"));

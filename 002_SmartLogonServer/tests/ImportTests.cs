@@ -47,6 +47,7 @@ namespace SmartLogonServer.Tests
             Assert.Contains("Invalid file signature", (string)r["ImportError"]);
             Assert.Equal("0", (string)r["CountNew"]);
             Assert.Contains("\"total\"", SiteFixture.Get(c, "Card.aspx"));
+            Assert.Equal("False", (string)JObject.Parse(SiteFixture.Post(c, "getupfile.ashx", "cardformat", "1"))["result"]);
         }
     }
 }

@@ -98,6 +98,7 @@ namespace SmartLogonServer.Tests
             JObject info = JObject.Parse(SiteFixture.Post(site.Client(), "webnewsinfo.ashx", "id", old, "tab", "web"));
             Assert.Equal("W改", (string)info["title"]);
             Assert.Equal("改", (string)info["content"]);
+            Assert.Equal("", SiteFixture.Post(site.Client(), "webnewsinfo.ashx", "id", old));
 
             Assert.Contains("true", SiteFixture.Post(c, "webNewsEdit.ashx", "Edit", "delete", "tab", "web", "ID", old));
             Assert.Contains("false", SiteFixture.Post(c, "webNewsEdit.ashx", "Edit", "delete", "tab", "web", "ID", old));

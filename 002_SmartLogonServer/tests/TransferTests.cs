@@ -32,7 +32,7 @@ namespace SmartLogonServer.Tests
 
         JObject Net(string path, string json)
         {
-            return JObject.Parse(site.Client().PostAsync(path, new StringContent(json)).Result.Content.ReadAsStringAsync().Result);
+            return JObject.Parse(site.Admin().PostAsync(path, new StringContent(json)).Result.Content.ReadAsStringAsync().Result);
         }
 
         void Card(string cardno)
@@ -90,12 +90,16 @@ namespace SmartLogonServer.Tests
         }
 
         [Fact]
-        public void JsonHandlersWithoutSessionManageCardsComputersAndRecords()
+        public void JsonHandlersManageCardsComputersAndRecordsForALoggedInAdmin()
         {
+            Assert.Equal("", site.Client().PostAsync("Getlogonrecord.ashx", new StringContent("{\"username\":\"admin\",\"action\":\"max\"}")).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal("10000A", (string)Net("getgroupname.ashx", "{\"username\":\"admin\"}")["groupname"]);
             Assert.Equal("false", (string)Net("getgroupname.ashx", "{\"username\":\"TP-nobody\"}")["result"]);
 
             Assert.Equal("true", (string)Net("getcard.ashx", "{\"username\":\"admin\",\"action\":\"add\",\"CardNo\":\"TP-C3\",\"CardName\":\"Wang\"}")["result"]);
+            JObject all = Net("getcard.ashx", "{\"username\":\"admin\",\"action\":\"getall\"}");
+            Assert.Equal(Math.Min(20, (int)all["total"]), ((JArray)all["rows"]).Count);
+            Assert.Equal(DBSvr.DBConn.Scalar("select min(CardNo) from Card"), (string)all["rows"][0]["CardNo"]);
             Pc("TP-PC3", "test", "{\"computername\":\"n\",\"winuser\":\"u\",\"pcdomain\":\"d\",\"pcgroup\":\"g\",\"groupid\":\"0\"}");
             Assert.Equal("true", (string)Net("getcomputer.ashx", "{\"username\":\"admin\",\"action\":\"edit\",\"ComputerID\":\"TP-PC3\",\"ComputerName\":\"m\",\"PCGroupID\":\"9999\"}")["result"]);
             Assert.Equal("m", (string)Net("getcomputer.ashx", "{\"username\":\"admin\",\"action\":\"getone\",\"ComputerID\":\"TP-PC3\"}")["ComputerName"]);
@@ -103,6 +107,8 @@ namespace SmartLogonServer.Tests
 
             Assert.Equal("true", (string)Net("getcomputercard.ashx", "{\"username\":\"admin\",\"action\":\"add\",\"ComputerID\":\"TP-PC3\",\"Cardno\":\"TP-C3\",\"CardValid\":\"2030-01-01\",\"Timespan1\":\"08:00-18:00\",\"AccessMode\":\"0\"}")["result"]);
             Assert.Equal("TP-C3", (string)Pc("TP-PC3", "changedcard")["Cards"]);
+            Assert.Equal("false", (string)Net("getcomputercard.ashx", "{\"username\":\"admin\",\"action\":\"edit\",\"ComputerID\":\"TP-none\",\"Cardno\":\"TP-C3\",\"CardValid\":\"2030-01-01\",\"AccessMode\":\"0\"}")["result"]);
+            Assert.Equal("false", (string)Net("getcomputercard.ashx", "{\"username\":\"admin\",\"action\":\"edit\",\"ComputerID\":\"TP-PC3\",\"Cardno\":\"TP-none,TP-C3\",\"CardValid\":\"2030-01-01\",\"AccessMode\":\"0\"}")["result"]);
             Assert.NotEqual("", (string)Pc("TP-PC3", "getonecard", "{\"cardno\":\"TP-C3\"}")["cardinfo"]);
 
             Pc("TP-PC3", "uprow", "{\"id\":\"1\",\"cardNo\":\"TP-C3\",\"computerName\":\"m\",\"winUser\":\"w\",\"logonTime\":\"2026-12-18 09:00\",\"logonType\":\"1\",\"logonResult\":\"ok\",\"cardholder\":\"Wang\",\"groupid\":\"9999\"}");
