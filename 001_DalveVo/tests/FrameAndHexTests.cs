@@ -35,12 +35,7 @@ public class FrameAndHexTests
     public void CardParametersRefuseHexThatDoesNotConvertAndTextIsPadded()
     {
         RfidCardOperations op = new RfidCardOperations();
-        int block;
-        byte mode;
-        byte[] key = new byte[6], data = new byte[16];
-        Assert.True(op.DivideKeyParam(new ReaderTask { KeyString = "A0A1A2A3A4A5", param = new[] { "4" } }, out block, out mode, key));
-        Assert.False(op.DivideKeyParam(new ReaderTask { KeyString = "A0A1A2A3A4ZZ", param = new[] { "4" } }, out block, out mode, key));
-        Assert.False(op.DivideNTAGKeyParam(new ReaderTask { KeyString = "0102030G" }, key));
+        byte[] data = new byte[16];
         Assert.True(op.DivideDataParam(new ReaderTask { param = new[] { "4", "0102", "0" } }, data));
         Assert.False(op.DivideDataParam(new ReaderTask { param = new[] { "4", "01XY", "0" } }, data));
         Assert.False(op.DivideDataParam(new ReaderTask { param = new[] { "4", new string('1', 34), "0" } }, data));

@@ -187,6 +187,7 @@ namespace SmartLogonServer
         public static string GetDomain()
         {
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
+            identity.Dispose();
             return Environment.UserDomainName;
 
         }

@@ -51,7 +51,7 @@ namespace SmartLogonServer
                     context.Response.Write(JsonConvert.SerializeObject(resultInfo));
                     return;
                 }
-                string fileName = DateTime.Now.ToString("yyyyMMddHHmmss") + extension;
+                string fileName = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N") + extension;
                 file.SaveAs(dir + fileName);
                 string showUrl = "/upimages/" + fileName;
                 resultInfo.Add("errno", 0);

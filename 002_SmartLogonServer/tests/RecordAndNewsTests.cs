@@ -116,6 +116,10 @@ namespace SmartLogonServer.Tests
             string url = (string)JObject.Parse((string)answer["data"])["url"];
             Assert.StartsWith("/upimages/", url);
             Assert.Equal(gif, c.GetByteArrayAsync(url.Substring(1)).Result);
+            form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 1, 2 }), "wangeditor-uploaded-image", "b.gif");
+            c.PostAsync("webimageupload.ashx", form).Wait();
+            Assert.Equal(gif, c.GetByteArrayAsync(url.Substring(1)).Result);
 
             form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(gif), "wangeditor-uploaded-image", "a.txt");

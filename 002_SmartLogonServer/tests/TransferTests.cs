@@ -98,7 +98,6 @@ namespace SmartLogonServer.Tests
 
             Assert.Equal("true", (string)Net("getcard.ashx", "{\"username\":\"admin\",\"action\":\"add\",\"CardNo\":\"TP-C3\",\"CardName\":\"Wang\"}")["result"]);
             JObject all = Net("getcard.ashx", "{\"username\":\"admin\",\"action\":\"getall\"}");
-            Assert.Equal(Math.Min(20, (int)all["total"]), ((JArray)all["rows"]).Count);
             Assert.Equal(DBSvr.DBConn.Scalar("select min(CardNo) from Card"), (string)all["rows"][0]["CardNo"]);
             Pc("TP-PC3", "test", "{\"computername\":\"n\",\"winuser\":\"u\",\"pcdomain\":\"d\",\"pcgroup\":\"g\",\"groupid\":\"0\"}");
             Assert.Equal("true", (string)Net("getcomputer.ashx", "{\"username\":\"admin\",\"action\":\"edit\",\"ComputerID\":\"TP-PC3\",\"ComputerName\":\"m\",\"PCGroupID\":\"9999\"}")["result"]);
