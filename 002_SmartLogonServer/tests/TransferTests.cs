@@ -10,7 +10,8 @@ namespace SmartLogonServer.Tests
     public class TransferTests
     {
         readonly SiteFixture site;
-        public TransferTests(SiteFixture site) { this.site = site; }
+        readonly HttpClient admin;
+        public TransferTests(SiteFixture site) { this.site = site; admin = site.Admin(); }
 
         const string Stamp = "20261218110000";
 
@@ -32,12 +33,12 @@ namespace SmartLogonServer.Tests
 
         JObject Net(string path, string json)
         {
-            return JObject.Parse(site.Admin().PostAsync(path, new StringContent(json)).Result.Content.ReadAsStringAsync().Result);
+            return JObject.Parse(admin.PostAsync(path, new StringContent(json)).Result.Content.ReadAsStringAsync().Result);
         }
 
         void Card(string cardno)
         {
-            SiteFixture.Post(site.Admin(), "CardEdit.aspx", "Edit", "False", "CardNo", cardno, "CardHolderName", "Holder " + cardno, "CardGroupID", "0", "OtherName", "ad" + cardno, "OtherPwd", "pw");
+            SiteFixture.Post(admin, "CardEdit.aspx", "Edit", "False", "CardNo", cardno, "CardHolderName", "Holder " + cardno, "CardGroupID", "0", "OtherName", "ad" + cardno, "OtherPwd", "pw");
         }
 
         void OnPc(string pc, string cardno, int status)
@@ -48,7 +49,7 @@ namespace SmartLogonServer.Tests
         [Fact]
         public void ManagedPcRegistersGetsItsCardsConfirmsOneAndUploadsALogonRecord()
         {
-            SiteFixture.Post(site.Admin(), "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TP-Lab");
+            SiteFixture.Post(admin, "PCGroupEdit.ashx", "Edit", "false", "PCGroupName", "TP-Lab");
             string lab = Convert.ToString(DBSvr.DBConn.Scalar("select ID from PCGroup where PCGroupName='TP-Lab'"));
             JObject reg = Pc("TP-PC1", "test", "{\"computername\":\"n1\",\"winuser\":\"u\",\"pcdomain\":\"d\",\"pcgroup\":\"g\",\"groupid\":\"0\"}");
             Assert.Equal("0", (string)reg["pcgroupid"]);
@@ -57,7 +58,7 @@ namespace SmartLogonServer.Tests
             Assert.Equal(lab, (string)Pc("TP-PC1", "test", "{\"computername\":\"n2\",\"winuser\":\"u\",\"pcdomain\":\"d\",\"pcgroup\":\"g\",\"groupid\":\"0\"}")["pcgroupid"]);
             Assert.Equal("n2", DBSvr.DBConn.Scalar("select ComputerName from Computer where ComputerID='TP-PC1'"));
 
-            SiteFixture.Post(site.Admin(), "ComputerLockEdit.ashx", "ComputerID", "TP-PC1", "outoftime", "5", "outofcard", "1");
+            SiteFixture.Post(admin, "ComputerLockEdit.ashx", "ComputerID", "TP-PC1", "outoftime", "5", "outofcard", "1");
             Assert.Equal("1", (string)Pc("TP-PC1", "computer")["outofcard"]);
 
             Card("TP-C1");
