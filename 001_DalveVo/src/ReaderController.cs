@@ -30,10 +30,10 @@ namespace DalveVo
         {
             // Sends one ping with a 100 ms timeout, and only a Success reply counts, so a slow or
             // unreachable host makes GetRFIDReader fail before any TCP connect.
-            using (Ping ppp = new Ping())
+            using (Ping pingSender = new Ping())
             {
-                PingReply res = ppp.Send(IP, 100);
-                return res.Status == IPStatus.Success;
+                PingReply reply = pingSender.Send(IP, 100);
+                return reply.Status == IPStatus.Success;
             }
         }
 

@@ -57,17 +57,17 @@ namespace DalveVo
         /// </summary>
         public int GetRFIDReader()
         {
-            int tmp = 0;
+            int iPort = 0;
             bool bSuccessed = false;
             if (BusMode != "")
             {
-                if (int.TryParse(BusPort,out tmp))
+                if (int.TryParse(BusPort,out iPort))
                 {
                     // A failed ping skips the connect call entirely; a nonzero port string that
                     // does not parse also counts as failure.
                     if (IPExist(BusMode))
                     {
-                        ReaderID = RFIDReader.YW_TCPIPConnectReader(BusMode.ToCharArray(), tmp);
+                        ReaderID = RFIDReader.YW_TCPIPConnectReader(BusMode.ToCharArray(), iPort);
                         // For TCP/IP the driver's returned handle replaces ReaderID, and every
                         // later call uses it.
                         bSuccessed = ReaderID > 0;
@@ -147,8 +147,8 @@ namespace DalveVo
             byte[] ReaderInfo = new byte[8];
             ASCIIEncoding asciiEncoding = new ASCIIEncoding();
 
-            int TmpCardNo = RFIDReader.YW_GetReaderNo(ReaderID, ReaderInfo);
-            if (TmpCardNo > 0)
+            int result = RFIDReader.YW_GetReaderNo(ReaderID, ReaderInfo);
+            if (result > 0)
             {
                 string reader_no = asciiEncoding.GetString(ReaderInfo);
                 // IndexOf > 0 ignores a match at position 0, so "627" must appear after the first
@@ -166,8 +166,8 @@ namespace DalveVo
             int ret = 0; 
             ASCIIEncoding asciiEncoding = new ASCIIEncoding();
             byte[] ReaderInfo = new byte[8];
-            int TmpCardNo = RFIDReader.YW_GetReaderNo(1, ReaderInfo);
-            if (TmpCardNo > 0)
+            int result = RFIDReader.YW_GetReaderNo(1, ReaderInfo);
+            if (result > 0)
             {
                 string reader_no = asciiEncoding.GetString(ReaderInfo);
                 if (reader_no.IndexOf("DL") > 0)

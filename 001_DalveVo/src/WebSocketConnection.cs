@@ -176,12 +176,12 @@ namespace DalveVo
             else
             {
 
-                byte[] v3 = Encoding.UTF8.GetBytes(sb.ToString());
-                byte[] v4 = new byte[v3.Length + 2];
-                v4[0] = FirstByte[0];
-                Array.Copy(v3, 0, v4, 1, v3.Length);
-                v4[v3.Length + 1] = LastByte[0];
-                ConnectionSocket.Send(v4);
+                byte[] message = Encoding.UTF8.GetBytes(sb.ToString());
+                byte[] packet = new byte[message.Length + 2];
+                packet[0] = FirstByte[0];
+                Array.Copy(message, 0, packet, 1, message.Length);
+                packet[message.Length + 1] = LastByte[0];
+                ConnectionSocket.Send(packet);
             }
 
         }
@@ -533,20 +533,20 @@ namespace DalveVo
         /// <returns>返回密钥模式，0表示无效，1－单倍DES密钥，3－双倍DES密钥</returns>
         private int GetDesKey(string KeyString, int KeyStringMode, byte[] Key)
         {
-            int BusMode = 0;
+            int DesKeyMode = 0;
             if (KeyStringMode == 0)
             {
                 if (KeyString.Length == 8 * 2)
                 {
                     if (HexConverter.StrToHex(KeyString, Key) != 8)
                         return 0;
-                    BusMode = 1;
+                    DesKeyMode = 1;
                 }
                 else if (KeyString.Length == 16 * 2)
                 {
                     if (HexConverter.StrToHex(KeyString, Key) != 16)
                         return 0;
-                    BusMode = 3;
+                    DesKeyMode = 3;
                 }
                 else
                 {
@@ -559,20 +559,20 @@ namespace DalveVo
                 {
                     byte[] tmpData = Encoding.Default.GetBytes(KeyString);
                     Array.Copy(tmpData, 0, Key, 0, 8);
-                    BusMode = 1;
+                    DesKeyMode = 1;
                 }
                 else if (KeyString.Length == 16)
                 {
                     byte[] tmpData = Encoding.Default.GetBytes(KeyString);
                     Array.Copy(tmpData, 0, Key, 0, 16);
-                    BusMode = 3;
+                    DesKeyMode = 3;
                 }
                 else
                 {
                     return 0;
                 }
             }
-            return BusMode;
+            return DesKeyMode;
         }
 
         #region WebSocket辅助函数
@@ -749,17 +749,17 @@ namespace DalveVo
                 isDataMasked = true;
 
                 var request = req.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                var firstLine = "";
+                var acceptKey = "";
                 foreach (string currentLine in request)
                 {
                     // Check for version (new spec)
                     if (currentLine.Contains("Sec-WebSocket-Key:"))
                     {
-                        firstLine = ComputeWebSocketHandshakeSecurityHash09(currentLine.Substring(currentLine.IndexOf(":") + 2));
+                        acceptKey = ComputeWebSocketHandshakeSecurityHash09(currentLine.Substring(currentLine.IndexOf(":") + 2));
                     }
                 }
 
-                New_Handshake = string.Format(New_Handshake, firstLine);
+                New_Handshake = string.Format(New_Handshake, acceptKey);
 
                 byte[] newResponseBytes = System.Text.Encoding.UTF8.GetBytes(New_Handshake);
                 ConnectionSocket.BeginSend(newResponseBytes, 0, newResponseBytes.Length, SocketFlags.None, new AsyncCallback(HandshakeFinished), null);
