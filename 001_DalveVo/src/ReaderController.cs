@@ -226,7 +226,7 @@ namespace DalveVo
         {
             // Puts the shared cache back to 0x41. After this, SwitchSearchMode(0x41) sends nothing
             // unless forced, while any other mode is sent.
-            RFIDReader.CurrentSearchMode = (byte)0x41;
+            RFIDReader.CurrentSearchMode = 0x41;
         }
         /// <param name="m">搜索模式1，搜索模式2</param>
         public int SwitchSearchMode(byte m, bool neendtry = false)
@@ -235,7 +235,7 @@ namespace DalveVo
             // driver error returns -3 and leaves the cache unchanged. On success it records the
             // mode, waits 100 ms and clears ErrorTimes. Example: with the cache at 0x41, a request
             // for 0x41 returns 1 without calling the driver.
-            if (RFIDReader.CurrentSearchMode != m || neendtry== true)
+            if (RFIDReader.CurrentSearchMode != m || neendtry)
             {
                 if (RFIDReader.YW_SearchCardMode(ReaderID, m) < 0)
                 {
@@ -293,7 +293,6 @@ namespace DalveVo
         /// </summary>
         private string[] SplitCommand(string sLine)
         {
-            string tmp = sLine;
             string[] result = new string[6];
             result[0] = ",";
             result[1] = "(";
@@ -302,7 +301,7 @@ namespace DalveVo
             result[4] = "（";
             result[5] = "）";
 
-            return tmp.Split(result, StringSplitOptions.None);
+            return sLine.Split(result, StringSplitOptions.None);
         }
         /// <summary>
         /// Starts at 1, which GetRFIDReader treats as the default USB reader; a TCP connect
@@ -334,10 +333,10 @@ namespace DalveVo
         {
             // KeyMode is assigned first, so the out value is set on every return path: rt.KeyMode
             // 0 gives 0x60 and any other value gives 0x61.
-            KeyMode = (byte)0x61;
+            KeyMode = 0x61;
             if (rt.KeyMode == 0)
             {
-                KeyMode = (byte)0x60;
+                KeyMode = 0x60;
             }
 
             // Block comes from rt.param[0]; a non-numeric value returns false, and TryParse leaves
@@ -475,7 +474,7 @@ namespace DalveVo
 
             // Forces search mode 0x41 before requesting a card. A failed switch and a failed
             // request both return -3, and a failed anticollision returns -4.
-            if (SwitchSearchMode((byte)0x41) < 0)
+            if (SwitchSearchMode(0x41) < 0)
             {
                 return -3;
             }

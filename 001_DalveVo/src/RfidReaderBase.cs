@@ -153,7 +153,7 @@ namespace DalveVo
                 string reader_no = asciiEncoding.GetString(ReaderInfo);
                 // IndexOf > 0 ignores a match at position 0, so "627" must appear after the first
                 // character.
-                CanLCD = reader_no.IndexOf("627") > 0 ? true : false;
+                CanLCD = reader_no.IndexOf("627") > 0;
             }
             return CanLCD;
         }
@@ -205,10 +205,10 @@ namespace DalveVo
         protected int ErrorTimes;
         private string[] SplitCommand(string sLine)
         {
-            string sourstr = sLine;     //先将命令行用逗号分隔成单词
+            //先将命令行用逗号分隔成单词
             // Accepts both ASCII and full-width commas and parentheses as separators.
             char[] ch = new char[] { ',', '(', ')', '，', '（', '）'}; //声明一个字符数组
-            return sourstr.Split(ch);		        //将分隔后的单词存入字符串数组
+            return sLine.Split(ch);		        //将分隔后的单词存入字符串数组
         }		//SplitCommand
         
         public void FailBeep(int Times)

@@ -70,7 +70,7 @@ namespace DalveVo
             if (length < 126)
             {
                 _extend = new byte[0];
-                _header = new FrameHeader(true, false, false, false, 1, false, (int)length);
+                _header = new FrameHeader(true, false, false, false, 1, false, length);
             }
             else if (length < 65536)
             {
@@ -83,7 +83,7 @@ namespace DalveVo
             {
                 _extend = new byte[8];
                 _header = new FrameHeader(true, false, false, false, 1, false, 127);
-                Int64 len = (Int64)length;
+                Int64 len = length;
                 Int64 div = 256;
                 for (int i = 7; i > 1; i--)
                 {
