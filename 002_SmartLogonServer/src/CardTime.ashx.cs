@@ -169,11 +169,11 @@ namespace SmartLogonServer
 
         private int GetTimeSpan(string start, string end)
         {
-            byte a, b, c, d;
+            byte endHour, endMinute, startHour, startMinute;
 
-            DivideTime(start, out c, out d);
-            DivideTime(end, out a, out b);
-            int temp = BitConverter.ToInt32(new byte[] { b, a, d, c }, 0);
+            DivideTime(start, out startHour, out startMinute);
+            DivideTime(end, out endHour, out endMinute);
+            int temp = BitConverter.ToInt32(new byte[] { endMinute, endHour, startMinute, startHour }, 0);
             return temp;
         }
 

@@ -54,20 +54,20 @@ namespace SmartLogonServer
             {
                 strMode = objMode.ToString();
             }
-            object objRuleType = dicJsonToObject.ContainsKey("CardNo") ? dicJsonToObject["CardNo"] : null;
-            if (objRuleType != null)
+            object objValue = dicJsonToObject.ContainsKey("CardNo") ? dicJsonToObject["CardNo"] : null;
+            if (objValue != null)
             {
-                strCardNo = objRuleType.ToString();
+                strCardNo = objValue.ToString();
             }
-            objRuleType = dicJsonToObject.ContainsKey("UserName") ? dicJsonToObject["UserName"] : null;
-            if (objRuleType != null)
+            objValue = dicJsonToObject.ContainsKey("UserName") ? dicJsonToObject["UserName"] : null;
+            if (objValue != null)
             {
-                strUserName =objRuleType.ToString();
+                strUserName =objValue.ToString();
             }
-            objRuleType = dicJsonToObject.ContainsKey("NewPassword") ? dicJsonToObject["NewPassword"] : null;
-            if (objRuleType != null)
+            objValue = dicJsonToObject.ContainsKey("NewPassword") ? dicJsonToObject["NewPassword"] : null;
+            if (objValue != null)
             {
-                strNewPwd = objRuleType.ToString();
+                strNewPwd = objValue.ToString();
             }
        
             if (objMode == null)

@@ -38,18 +38,18 @@ namespace SmartLogonServer
             switch (action)
             {
                 case @"getall":
-                    DataTable cardid_all = DBSvr.DBConn.Computer_GetallID(@"");
-                    if (cardid_all == null)
+                    DataTable computerid_all = DBSvr.DBConn.Computer_GetallID(@"");
+                    if (computerid_all == null)
                     {
                         data.Add(@"result", "false");
                         break;
                     }
 
                     data.Add(@"result", "true");
-                    data.Add(@"count", cardid_all.Rows.Count.ToString());
-                    for (int i = 0; i < cardid_all.Rows.Count; i++)
+                    data.Add(@"count", computerid_all.Rows.Count.ToString());
+                    for (int i = 0; i < computerid_all.Rows.Count; i++)
                     { 
-                        data.Add(string.Format("pc{0}", i + 1), cardid_all.Rows[i].Field<string>("ComputerID"));
+                        data.Add(string.Format("pc{0}", i + 1), computerid_all.Rows[i].Field<string>("ComputerID"));
                     }
                     break;
                 case @"getone":

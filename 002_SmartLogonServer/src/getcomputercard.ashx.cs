@@ -59,17 +59,17 @@ namespace SmartLogonServer
                     GetSetValue(addsb, "Time61a", "Time61b", strspan6);
                     GetSetValue(addsb, "Time71a", "Time71b", strspan7);
                     string add_user;
-                    string add_domain;
                     string add_pwd;
-                    if (!DBSvr.DBConn.GetComputerLogonInfo(strpccode, strAccess, out add_user, out add_domain, out add_pwd)) { sdlist.Add("result", "false"); break; }
+                    string add_domain;
+                    if (!DBSvr.DBConn.GetComputerLogonInfo(strpccode, strAccess, out add_user, out add_pwd, out add_domain)) { sdlist.Add("result", "false"); break; }
                     string[] addspans = new string[] { strspan1, strspan2, strspan3, strspan4, strspan5, strspan6, strspan7 };
                     foreach (string addcard in strcardarrary)
                     {
                         if (strAccess != "0")
                         {//个人卡密码模式下另行重获取用户名密码
-                            DBSvr.DBConn.GetCardLogonInfo(addcard, out add_user, out add_domain);
+                            DBSvr.DBConn.GetCardLogonInfo(addcard, out add_user, out add_pwd);
                         }
-                        CardMem addcm = new CardMem("8888", add_user, add_domain, add_pwd);
+                        CardMem addcm = new CardMem("8888", add_user, add_pwd, add_domain);
                         addcm.ValidDate = strvalid.ToString().Replace("-", "");
                         for (int iday = 0; iday < addspans.Length; iday++)
                         {
@@ -95,17 +95,17 @@ namespace SmartLogonServer
                     GetSetValue(sb, "Time61a", "Time61b", strspan6);
                     GetSetValue(sb, "Time71a", "Time71b", strspan7);
                     string str_user;
-                    string str_domain;
                     string str_pwd;
-                    bRes=DBSvr.DBConn.GetComputerLogonInfo(strpccode,strAccess,out str_user,out str_domain,out str_pwd);
+                    string str_domain;
+                    bRes=DBSvr.DBConn.GetComputerLogonInfo(strpccode,strAccess,out str_user,out str_pwd,out str_domain);
                     if (!bRes) { sdlist.Add("result", "false"); break; }
                     foreach (string cardstr in editarrary)
                     {
                         if (strAccess != "0")
                         {//个人卡密码模式下另行重获取用户名密码
-                            DBSvr.DBConn.GetCardLogonInfo(cardstr, out  str_user, out str_domain);
+                            DBSvr.DBConn.GetCardLogonInfo(cardstr, out  str_user, out str_pwd);
                         }
-                        CardMem cm = new CardMem("8888", str_user, str_domain, str_pwd);
+                        CardMem cm = new CardMem("8888", str_user, str_pwd, str_domain);
                         cm.ValidDate = strvalid.ToString().Replace("-", "");
                         cm.ValidTime[0, 0] = GetTimeValue(strspan1);
                         cm.ValidTime[0, 1] = 0;
@@ -224,16 +224,16 @@ namespace SmartLogonServer
         private int GetTimeSpan(string start, string end)
         {
             byte[] result = new byte[4] { 0, 0, 0, 0 };
-            byte hourResult, minuteResult, hourBuffer1, minuteBuffer1;
+            byte startMinute, startHour, endMinute, endHour;
 
 
-            DivideTime(start, out minuteResult, out hourResult);
-            DivideTime(end, out minuteBuffer1, out hourBuffer1);
+            DivideTime(start, out startHour, out startMinute);
+            DivideTime(end, out endHour, out endMinute);
 
-            result[0] = hourBuffer1;
-            result[1] = minuteBuffer1;
-            result[2] = hourResult;
-            result[3] = minuteResult;
+            result[0] = endMinute;
+            result[1] = endHour;
+            result[2] = startMinute;
+            result[3] = startHour;
 
             return BitConverter.ToInt32(result, 0);
         }

@@ -44,9 +44,9 @@ namespace SmartLogonServer
             using (MemoryStream ms = new MemoryStream())
             {
                 //定义一个  DataContractJsonSerializer  对象；   
-                DataContractJsonSerializer muzktjson = new DataContractJsonSerializer(typeof(List<rulespan>));
+                DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(List<rulespan>));
                 //序列化成  json  并保存到  MemoryStream  流中；   
-                muzktjson.WriteObject(ms, spans);
+                jsonSerializer.WriteObject(ms, spans);
                 ms.Position = 0;
                 using (StreamReader sr = new StreamReader(ms))
                 {
