@@ -60,10 +60,7 @@ namespace SmartLogonServer
 
             int outcount = 0;
             string str = DataTableToJsonWithJsonNet(DBConn.Card_GetTopRecord(username, groupname, cardno, holdername, phone, cardgroup, out outcount, _limit, _offset), outcount);
-            StringBuilder sb = new StringBuilder();
-            sb.Append(str);
-
-            context.Response.Write(sb.ToString());
+            context.Response.Write(str);
 
         }
     }

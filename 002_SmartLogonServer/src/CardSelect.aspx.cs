@@ -57,10 +57,7 @@ namespace SmartLogonServer
 
             int outcount = 0;
             string str = DataTableToJsonWithJsonNet(DBConn.ComputerCard_SelectCards(username, groupname, computerid, keystr, out outcount, _limit, _offset), outcount);
-            StringBuilder sb = new StringBuilder();
-            sb.Append(str);
-
-            context.Response.Write(sb.ToString());
+            context.Response.Write(str);
 
         }
     }

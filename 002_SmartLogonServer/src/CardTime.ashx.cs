@@ -27,9 +27,6 @@ namespace SmartLogonServer
                 return;
             }
 
-            string cardnoOK = cardno.ToString();
-            string computeridOK = computerid.ToString();
-
             string VTime11a = context.Request.Params["VTime11a"];
             string VTime11b = context.Request.Params["VTime11b"];
             string VTime12a = context.Request.Params["VTime12a"];
@@ -102,7 +99,7 @@ namespace SmartLogonServer
 
             if (!accessmode.Equals("0"))
             {
-                if (!DBSvr.DBConn.GetCardLogonInfo(cardnoOK, out cfgUser, out cfgPwd))
+                if (!DBSvr.DBConn.GetCardLogonInfo(cardno, out cfgUser, out cfgPwd))
                 {
                     return;
                 }
@@ -140,7 +137,7 @@ namespace SmartLogonServer
             cardmem.ValidTime[6, 2] = 0;
 
 
-            byte[] cardConfighBytes = cardmem.ToBytes(cardmem.GetCardUIDCheck(cardnoOK));
+            byte[] cardConfighBytes = cardmem.ToBytes(cardmem.GetCardUIDCheck(cardno));
             string base64CardConfighStr = System.Convert.ToBase64String(cardConfighBytes);
 
             success = DBSvr.DBConn.ComputerCard_EditTime(
@@ -173,8 +170,7 @@ namespace SmartLogonServer
 
             DivideTime(start, out startHour, out startMinute);
             DivideTime(end, out endHour, out endMinute);
-            int temp = BitConverter.ToInt32(new byte[] { endMinute, endHour, startMinute, startHour }, 0);
-            return temp;
+            return BitConverter.ToInt32(new byte[] { endMinute, endHour, startMinute, startHour }, 0);
         }
 
         private void DivideTime(string time, out byte h, out byte m)

@@ -226,10 +226,9 @@ namespace SmartLogonServer
         public byte GetCardUIDCheck(string cardno)
         {
             byte chk = 0;
-            string v=cardno;
             uint uid = 0;
 
-            if (uint.TryParse(v, out uid))
+            if (uint.TryParse(cardno, out uid))
             {
                 byte[] uidBytes = BitConverter.GetBytes(uid);
 

@@ -60,10 +60,7 @@ namespace SmartLogonServer
 
             int outcount = 0;
             string str = DataTableToJsonWithJsonNet(DBConn.Computer_GetTopRecord(username, groupname, pccode, name, memo, pcgroup, out outcount, _limit, _offset), outcount);
-            StringBuilder sb = new StringBuilder();
-            sb.Append(str);
-
-            context.Response.Write(sb.ToString());
+            context.Response.Write(str);
 
         }
     }

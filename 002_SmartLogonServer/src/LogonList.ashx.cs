@@ -102,10 +102,7 @@ namespace SmartLogonServer
                 pccode, name, holdername, cardno, t_type, t_pcgroup, t_cardgroup,
                 out count, i_limit, i_offset), count);
 
-            StringBuilder sb = new StringBuilder();
-            sb.Append(str);
-
-            context.Response.Write(sb.ToString());
+            context.Response.Write(str);
         }
     }
 

@@ -48,9 +48,7 @@ namespace SmartLogonServer
                 return;
              int pagecount=0;
              string jsonStr = this.DataTableToJsonWithJsonNet(DBConn.Newsd_SelectComputers(newsid,out pagecount,pageNum,pageStartIndex), pagecount);
-             StringBuilder builder = new StringBuilder();
-             builder.Append(jsonStr);
-             context.Response.Write(builder.ToString());
+             context.Response.Write(jsonStr);
         }
     }
 }

@@ -73,10 +73,7 @@ namespace SmartLogonServer
                 i_offset
                 ), count);
 
-            StringBuilder sb = new StringBuilder();
-            sb.Append(str);
-
-            context.Response.Write(sb.ToString());
+            context.Response.Write(str);
         }
     }
 }

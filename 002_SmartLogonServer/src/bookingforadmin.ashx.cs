@@ -83,9 +83,7 @@ namespace SmartLogonServer
                 cardno, cardholder, startdate, enddate,
                 out total, limitnum, offsetnum),total);
 
-            StringBuilder strout = new StringBuilder();
-            strout.Append(sout);
-            context.Response.Write(strout.ToString());
+            context.Response.Write(sout);
         }
     }
 }

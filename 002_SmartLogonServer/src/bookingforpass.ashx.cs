@@ -72,9 +72,7 @@ namespace SmartLogonServer
                 cardno, cardholder,
                 out total, limitnum, offsetnum), total); ;
 
-            StringBuilder strout = new StringBuilder();
-            strout.Append(sout);
-            context.Response.Write(strout.ToString());
+            context.Response.Write(sout);
         }
     }
 }

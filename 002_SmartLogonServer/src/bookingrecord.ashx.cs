@@ -64,9 +64,7 @@ namespace SmartLogonServer
                 indextype,
                 out total, limitnum, offsetnum),total);
 
-            StringBuilder strout = new StringBuilder();
-            strout.Append(sout);
-            context.Response.Write(strout.ToString());
+            context.Response.Write(sout);
         }
     }
 }

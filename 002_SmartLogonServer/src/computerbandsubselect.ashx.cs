@@ -48,9 +48,7 @@ namespace SmartLogonServer
             int.TryParse(offset, out PageOffset);
 
             string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.ComputerBand_GetMainpc(keystr), -1);
-            StringBuilder localStr = new StringBuilder();
-            localStr.Append(getData);
-            context.Response.Write(localStr.ToString());
+            context.Response.Write(getData);
         }
     }
 }

@@ -49,10 +49,7 @@ namespace SmartLogonServer
 
             string strJSON = DataTableToJsonWithJsonNet(DBSvr.DBConn.Computer_GetOthers(strSrcid, strKeyStr), -1);
 
-            StringBuilder sb = new StringBuilder();
-
-            sb.Append(strJSON);
-            context.Response.Write(sb.ToString());
+            context.Response.Write(strJSON);
         }
         #endregion
     }

@@ -92,9 +92,7 @@ namespace SmartLogonServer
                     if (!int.TryParse(pagestr, out page)) { page = 1; }
                     int count = 0;
                     string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.Card_GetTopRecord(username.ToString(), "", "", "", "", "", out count, CountP, (page - 1) * CountP), count);
-                    StringBuilder getstr = new StringBuilder();
-                    getstr.Append(getData);
-                    context.Response.Write(getstr.ToString());
+                    context.Response.Write(getData);
                     return;
                 default:
                     break;

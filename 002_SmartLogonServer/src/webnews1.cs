@@ -53,9 +53,7 @@ namespace SmartLogonServer
              {
                  jsonStr = this.DataTableToJsonWithJsonNet(DBConn.clientNews_GetTopRecord(out pagecount, pageNum, pageStartIndex), pagecount);
              }
-             StringBuilder builder = new StringBuilder();
-             builder.Append(jsonStr);
-             context.Response.Write(builder.ToString());
+             context.Response.Write(jsonStr);
         }
     }
 }
