@@ -106,7 +106,7 @@ namespace SmartLogonServer
             }
 
             CardMem cardmem = new CardMem("8888", cfgUser, cfgPwd, cfgDomain);
-            cardmem.ValidDate = CardValid.ToString().Replace("-", "");
+            cardmem.ValidDate = CardValid.Replace("-", "");
 
             cardmem.ValidTime[0, 0] = GetTimeSpan(VTime11a, VTime11b);
             cardmem.ValidTime[0, 1] = GetTimeSpan(VTime12a, VTime12b);

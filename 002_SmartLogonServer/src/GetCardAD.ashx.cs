@@ -31,8 +31,8 @@ namespace SmartLogonServer
             string strCHK = request.Headers["CHK"];
             if (strTimestamp == null || strCHK == null)
                 return;
-            strHeader = strTimestamp.ToString();
-            strChk = strCHK.ToString();
+            strHeader = strTimestamp;
+            strChk = strCHK;
             if(!GetChk(strHeader,strChk))
                 return;
             Dictionary<string, string> sdlist = new Dictionary<string, string>();

@@ -22,8 +22,8 @@ namespace SmartLogonServer
                 return;
             }
 
-            string computerid = computeridstr.ToString();
-            string cardnumber = cardnumberstr.ToString();
+            string computerid = computeridstr;
+            string cardnumber = cardnumberstr;
 
             Dictionary<string, string> ret = new Dictionary<string, string>();
 

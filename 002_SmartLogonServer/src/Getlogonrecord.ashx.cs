@@ -23,7 +23,7 @@ namespace SmartLogonServer
                 context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(sdlist));
                 return;
             }
-            string saction = acttion.ToString().ToLower();
+            string saction = acttion.ToLower();
             string strVal = GetParam("idvalue");
            
             switch (saction)

@@ -25,7 +25,7 @@ namespace SmartLogonServer
                 return;
 
             string[] computerids = computers.Split('#');
-            result = result| DBConn.News_AddComputers(newsid.ToString(), computerids);
+            result = result| DBConn.News_AddComputers(newsid, computerids);
             Dictionary<string, bool> resultInfo = new Dictionary<string,bool>();
             resultInfo.Add("result", result);
             context.Response.Write(JsonConvert.SerializeObject(resultInfo));

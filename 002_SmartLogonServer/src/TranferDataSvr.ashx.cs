@@ -48,10 +48,10 @@ namespace SmartLogonServer
                     return;
                 }
 
-                computerid = computer_id.ToString();
-                timeinfo = time_info.ToString();
-                chk = CHK.ToString();
-                mode = mode_info.ToString();
+                computerid = computer_id;
+                timeinfo = time_info;
+                chk = CHK;
+                mode = mode_info;
 
                 if (!GetChk(timeinfo, chk))
                 {

@@ -24,7 +24,7 @@ namespace SmartLogonServer
                 context.Response.Write(JsonConvert.SerializeObject(data));
                 return;
             }
-            string action = actiontype.ToString().ToLower();
+            string action = actiontype.ToLower();
             string CardNo = GetParam("CardNo");
             string CardName = GetParam("CardName");
             string CardPhone = GetParam("CardPhone");
@@ -91,7 +91,7 @@ namespace SmartLogonServer
                     if (!int.TryParse(CountperPage, out CountP)) { CountP = 20; }
                     if (!int.TryParse(pagestr, out page)) { page = 1; }
                     int count = 0;
-                    string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.Card_GetTopRecord(username.ToString(), "", "", "", "", "", out count, CountP, (page - 1) * CountP), count);
+                    string getData = DataTableToJsonWithJsonNet(DBSvr.DBConn.Card_GetTopRecord(username, "", "", "", "", "", out count, CountP, (page - 1) * CountP), count);
                     context.Response.Write(getData);
                     return;
                 default:

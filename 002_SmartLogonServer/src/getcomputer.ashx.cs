@@ -23,7 +23,7 @@ namespace SmartLogonServer
                 context.Response.Write(JsonConvert.SerializeObject(data));
                 return;
             }
-            string action = actiontype.ToString().ToLower();
+            string action = actiontype.ToLower();
             string computerId = GetParam("ComputerID");
             string computerName = GetParam("ComputerName");
             string computerUserName = GetParam("ComputerUserName");
@@ -87,7 +87,7 @@ namespace SmartLogonServer
                         data.Add(@"result", "false");
                         break;
                     }
-                    if (DBSvr.DBConn.Computer_AddEdit(computerId, computerDevID, groupname.ToString(), computerName, computerUserName, computerUserPwd, computerDomain, computerMemo, group, username.ToString()))
+                    if (DBSvr.DBConn.Computer_AddEdit(computerId, computerDevID, groupname, computerName, computerUserName, computerUserPwd, computerDomain, computerMemo, group, username))
                     {
                         DBSvr.DBConn.ComputerCard_UpdateAll(computerId);
                         data.Add(@"result", "true");

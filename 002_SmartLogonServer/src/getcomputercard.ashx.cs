@@ -25,7 +25,7 @@ namespace SmartLogonServer
                 context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(sdlist));
                 return;
             }
-            string saction = acttion.ToString().ToLower();
+            string saction = acttion.ToLower();
             string strpccode = GetParam("ComputerID");
             string strcardno = GetParam("Cardno");
             string strvalid = GetParam("CardValid");
@@ -42,7 +42,7 @@ namespace SmartLogonServer
                 case "add":
                     string[] strcardarrary = strcardno.Split(',');
                     bRes = DBSvr.DBConn.ComputerCard_Add(strpccode, 
-                        strcardarrary, username.ToString(), strAccess);
+                        strcardarrary, username, strAccess);
                     if (!bRes)
                     {
                         sdlist.Add("result", "false");
@@ -70,7 +70,7 @@ namespace SmartLogonServer
                             DBSvr.DBConn.GetCardLogonInfo(addcard, out add_user, out add_pwd);
                         }
                         CardMem addcm = new CardMem("8888", add_user, add_pwd, add_domain);
-                        addcm.ValidDate = strvalid.ToString().Replace("-", "");
+                        addcm.ValidDate = strvalid.Replace("-", "");
                         for (int iday = 0; iday < addspans.Length; iday++)
                         {
                             addcm.ValidTime[iday, 0] = GetTimeValue(addspans[iday]);
@@ -106,7 +106,7 @@ namespace SmartLogonServer
                             DBSvr.DBConn.GetCardLogonInfo(cardstr, out  str_user, out str_pwd);
                         }
                         CardMem cm = new CardMem("8888", str_user, str_pwd, str_domain);
-                        cm.ValidDate = strvalid.ToString().Replace("-", "");
+                        cm.ValidDate = strvalid.Replace("-", "");
                         cm.ValidTime[0, 0] = GetTimeValue(strspan1);
                         cm.ValidTime[0, 1] = 0;
                         cm.ValidTime[0, 2] = 0;

@@ -21,7 +21,7 @@ namespace SmartLogonServer
             }
             else
             {
-                if (DBSvr.DBConn.GetUserGroup(username1.ToString(), out groupname))
+                if (DBSvr.DBConn.GetUserGroup(username1, out groupname))
                 {
                     sdlist.Add("result", "true");
                     sdlist.Add("groupname",groupname);
