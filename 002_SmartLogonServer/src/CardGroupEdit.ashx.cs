@@ -16,30 +16,30 @@ namespace SmartLogonServer
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {
             bool result = false;
-            string temp = context.Request.Params[@"Edit"];
-            string temp2 = context.Request.Params[@"ID"];
-            string temp3 = context.Request.Params[@"CardGroupName"];
-            string temp4 = context.Request.Params[@"GroupMemo"];
-            string temp5 = context.Request.Params[@"GroupOrder"];
+            string edit = context.Request.Params[@"Edit"];
+            string strID = context.Request.Params[@"ID"];
+            string name = context.Request.Params[@"CardGroupName"];
+            string memo = context.Request.Params[@"GroupMemo"];
+            string strOrder = context.Request.Params[@"GroupOrder"];
             int Orderno = 100;
-            if (!int.TryParse(temp5, out Orderno))
+            if (!int.TryParse(strOrder, out Orderno))
             {
                 Orderno = 100;
             }
             int ID = 0;
-            int.TryParse(temp2, out ID);
-            if (temp == null) { temp = "true"; }
-            if (temp.Equals("false", StringComparison.OrdinalIgnoreCase))
+            int.TryParse(strID, out ID);
+            if (edit == null) { edit = "true"; }
+            if (edit.Equals("false", StringComparison.OrdinalIgnoreCase))
             {
-                result = DBSvr.DBConn.CardGroup_AddNew(temp3, temp4, Orderno, groupname, username);
+                result = DBSvr.DBConn.CardGroup_AddNew(name, memo, Orderno, groupname, username);
             }
-            else if (temp.Equals("delete", StringComparison.OrdinalIgnoreCase))
+            else if (edit.Equals("delete", StringComparison.OrdinalIgnoreCase))
             {
                 result = DBSvr.DBConn.CardGroup_Delete(ID);
             }
             else
             {
-                result = DBSvr.DBConn.CardGroup_Edit(ID, temp3, temp4, Orderno, groupname, username);
+                result = DBSvr.DBConn.CardGroup_Edit(ID, name, memo, Orderno, groupname, username);
             }
             Dictionary<string, bool> data = new Dictionary<string, bool>();
             data.Add(@"result", result);

@@ -15,10 +15,10 @@ namespace SmartLogonServer
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {
             bool result = false;
-            string temp = context.Request.Params[@"ComputerID"];
-            string temp2 = context.Request.Params[@"CardNo"];
-            string temp3 = context.Request.Params[@"AccessMode"];
-            result = DBSvr.DBConn.ComputerCard_EditAccessMode(temp, temp2, temp3);
+            string computerid = context.Request.Params[@"ComputerID"];
+            string cardno = context.Request.Params[@"CardNo"];
+            string accessmode = context.Request.Params[@"AccessMode"];
+            result = DBSvr.DBConn.ComputerCard_EditAccessMode(computerid, cardno, accessmode);
             Dictionary<string, bool> data = new Dictionary<string, bool>();
             data.Add(@"result", result);
             context.Response.Write(JsonConvert.SerializeObject(data));

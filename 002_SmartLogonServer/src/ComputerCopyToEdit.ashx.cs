@@ -16,10 +16,10 @@ namespace SmartLogonServer
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {
             string others = context.Request.Params[@"others"];
-            string temp2 = context.Request.Params[@"computerid"];
-            if (temp2 == null || others == null) { return; }
+            string computerid = context.Request.Params[@"computerid"];
+            if (computerid == null || others == null) { return; }
             string[] others_s = others.Split(new char[]{','});
-            DBSvr.DBConn.ComputerCard_Copyto(temp2, others_s, username);
+            DBSvr.DBConn.ComputerCard_Copyto(computerid, others_s, username);
             Dictionary<string, bool> data = new Dictionary<string, bool>();
             data.Add(@"result", true);
             context.Response.Write(JsonConvert.SerializeObject(data));

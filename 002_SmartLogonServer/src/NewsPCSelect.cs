@@ -27,20 +27,20 @@ namespace SmartLogonServer
             string newsid = "";
             int pageStartIndex = 0;
             int pageNum = 0;
-            var deserializedProduct = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
+            var dic = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
 
-            if (deserializedProduct.ContainsKey("limit"))
+            if (dic.ContainsKey("limit"))
             {
-                limit = deserializedProduct["limit"].ToString();
+                limit = dic["limit"].ToString();
             }
-            if (deserializedProduct.ContainsKey("offset"))
+            if (dic.ContainsKey("offset"))
             {
-                offset = deserializedProduct["offset"].ToString();
+                offset = dic["offset"].ToString();
             }
 
-            if (deserializedProduct.ContainsKey("newsid"))
+            if (dic.ContainsKey("newsid"))
             {
-                newsid = deserializedProduct["newsid"].ToString();
+                newsid = dic["newsid"].ToString();
             }
             Int32.TryParse(limit, out pageNum);
             Int32.TryParse(offset, out pageStartIndex);

@@ -26,22 +26,22 @@ namespace SmartLogonServer
             int id = 0;
             try
             {
-                var deserializedProduct = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
+                var dic = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
 
                 string soffset = "0";
                 string slimit = "0";
                 string sid = "0";
-                if (deserializedProduct.ContainsKey("limit"))
+                if (dic.ContainsKey("limit"))
                 {
-                    slimit = deserializedProduct["limit"].ToString();
+                    slimit = dic["limit"].ToString();
                 }
-                if (deserializedProduct.ContainsKey("offset"))
+                if (dic.ContainsKey("offset"))
                 {
-                    soffset = deserializedProduct["offset"].ToString();
+                    soffset = dic["offset"].ToString();
                 }
-                if (deserializedProduct.ContainsKey("id"))
+                if (dic.ContainsKey("id"))
                 {
-                    sid = deserializedProduct["id"].ToString();
+                    sid = dic["id"].ToString();
                 }
                 Int32.TryParse(slimit, out pageNum);
                 Int32.TryParse(soffset, out offset);

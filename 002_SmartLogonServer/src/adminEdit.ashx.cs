@@ -12,21 +12,21 @@ namespace SmartLogonServer
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {
             bool result = false;
-            string temp = context.Request.Params[@"admin"];
-            string temp2 = context.Request.Params[@"pwd"];
-            string temp3 = context.Request.Params[@"Edit"];
+            string admin = context.Request.Params[@"admin"];
+            string pwd = context.Request.Params[@"pwd"];
+            string edit = context.Request.Params[@"Edit"];
             if (!isAdmin) { return; }
-            if (temp3.Equals(@"True", System.StringComparison.OrdinalIgnoreCase))
+            if (edit.Equals(@"True", System.StringComparison.OrdinalIgnoreCase))
             {
-                result = DBSvr.DBConn.adminChangePwd(temp, temp2);
+                result = DBSvr.DBConn.adminChangePwd(admin, pwd);
             }
-            else if (temp3.Equals(@"Delete", System.StringComparison.OrdinalIgnoreCase))
+            else if (edit.Equals(@"Delete", System.StringComparison.OrdinalIgnoreCase))
             {
-                result = DBSvr.DBConn.adminDel(temp);
+                result = DBSvr.DBConn.adminDel(admin);
             }
             else
             {
-                result = DBSvr.DBConn.adminAddnew(temp, temp2);
+                result = DBSvr.DBConn.adminAddnew(admin, pwd);
             }
             Dictionary<string, bool> data = new Dictionary<string, bool>();
             data.Add(@"result", result);

@@ -20,19 +20,19 @@ namespace SmartLogonServer
             string strCardNo = "";
             string strStartTime="";
             string strEndTime="";
-            DateTime dt_begin = DateTime.Now;
-            DateTime dt_24hoursbefore = dt_begin.AddDays(-6);
-            strStartTime = dt_24hoursbefore.ToString("yyyy-MM-dd");
+            DateTime dt_now = DateTime.Now;
+            DateTime dt_6daysbefore = dt_now.AddDays(-6);
+            strStartTime = dt_6daysbefore.ToString("yyyy-MM-dd");
             strEndTime = DateTime.Now.ToString("yyyy-MM-dd");
-            string tikctype = "0";
+            string strType = "0";
             strPCCode = context.Request.Params["pccode"] ?? strPCCode;
             strPCName = context.Request.Params["name"] ?? strPCName;
             strCardHolder = context.Request.Params["holdername"] ?? strCardHolder;
             strCardNo = context.Request.Params["cardno"] ?? strCardNo;
             strStartTime = context.Request.Params["start"] ?? strStartTime;
             strEndTime = context.Request.Params["end"] ?? strEndTime;
-            tikctype = context.Request.Params["type"] ?? tikctype;
-            StringWriter csvstringwriter = DBSvr.DBConn.Record_GetRecordToExport(groupname,strStartTime, strEndTime,strPCCode,strPCName,strCardHolder,strCardNo,tikctype);
+            strType = context.Request.Params["type"] ?? strType;
+            StringWriter csvstringwriter = DBSvr.DBConn.Record_GetRecordToExport(groupname,strStartTime, strEndTime,strPCCode,strPCName,strCardHolder,strCardNo,strType);
         
             Byte[] strArr = System.Text.Encoding.Default.GetBytes(csvstringwriter.GetStringBuilder().ToString());
             

@@ -240,16 +240,16 @@ namespace SmartLogonServer
 
         private void DivideTime(string time, out byte h, out byte m)
         {
-            int temp = time.IndexOf(":");
-            if (temp <= 0)
+            int pos = time.IndexOf(":");
+            if (pos <= 0)
             {
                 h = 0;
                 m = 0;
                 return;
             }
 
-            string h_str = time.Substring(0, temp).Trim();
-            string m_str = time.Substring(temp + 1).Trim();
+            string h_str = time.Substring(0, pos).Trim();
+            string m_str = time.Substring(pos + 1).Trim();
             byte.TryParse(h_str, out h);
             byte.TryParse(m_str, out m);
         }

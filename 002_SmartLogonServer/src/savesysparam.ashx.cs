@@ -18,10 +18,9 @@ namespace SmartLogonServer
             string strValue = context.Request.Params["value"];
             if (strKey.Equals("img"))
             {
-                string sAH = strValue;
-                int iH = sAH.IndexOf("base64,");
-                string sBitmap2 = sAH.Substring(iH + 7);
-                Image img2 = ComputerUIEdit.Base64ToImage(sBitmap2);
+                int respos = strValue.IndexOf("base64,");
+                string ImgStr = strValue.Substring(respos + 7);
+                Image img2 = ComputerUIEdit.Base64ToImage(ImgStr);
                 img2.Save(ComputerUIEdit.ImageFileName+"logoui.bmp", ImageFormat.Bmp);
                 img2.Dispose();
                 strValue = "Images/logoui.bmp";

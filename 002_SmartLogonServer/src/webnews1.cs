@@ -27,17 +27,17 @@ namespace SmartLogonServer
             int pageStartIndex = 0;
             int pageNum = 0;
 
-            var deserializedProduct = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
+            var dic = JsonConvert.DeserializeObject<Dictionary<object, object>>(DataFromWeb);
 
-            if (deserializedProduct.ContainsKey("limit"))
+            if (dic.ContainsKey("limit"))
             {
-                    limit = deserializedProduct["limit"].ToString();
+                    limit = dic["limit"].ToString();
             }
-            if (deserializedProduct.ContainsKey("offset"))
+            if (dic.ContainsKey("offset"))
             {
-                offset = deserializedProduct["offset"].ToString();
+                offset = dic["offset"].ToString();
             }
-            tab = deserializedProduct["tab"].ToString();
+            tab = dic["tab"].ToString();
 
             Int32.TryParse(limit, out pageNum);
             Int32.TryParse(offset, out pageStartIndex);
