@@ -3,7 +3,7 @@ using System.Net.Sockets;
 
 namespace SmartLogonServer
 {
-    public static class lg
+    public static class Log
     {
         public static bool NeedAddLog = false;
 
