@@ -12,7 +12,7 @@ namespace SmartLogonServer
 {
     public class ComputerUIEdit : HttpBase
     {
-        public static string ImageFileName=AppDomain.CurrentDomain.BaseDirectory+"Images/";
+        public static string ImageFolder=AppDomain.CurrentDomain.BaseDirectory+"Images/";
 
         public override void PostDataAndResponse(string DataFromWeb, HttpContext context)
         {
@@ -24,7 +24,7 @@ namespace SmartLogonServer
             string logonUIImage = context.Request.Params["LogonUIImage"];
             string logonUIText1 = context.Request.Params["LogonUIText1"];
             string logonUIText2 = context.Request.Params["LogonUIText2"];
-            string logonUITextUID = context.Request.Params["LogonUIShowEdit"];
+            string logonUIShowEdit = context.Request.Params["LogonUIShowEdit"];
 
             if (computerid == null)
             {
@@ -49,7 +49,7 @@ namespace SmartLogonServer
 
                         Image imge = Base64ToImage(ImgStr);
 
-                        imge.Save(ImageFileName + Path.GetFileName(computerid) + ".bmp", ImageFormat.Bmp);
+                        imge.Save(ImageFolder + Path.GetFileName(computerid) + ".bmp", ImageFormat.Bmp);
                         imge.Dispose();
 
                         imgbmp = @"Images\" + Path.GetFileName(computerid) + ".bmp";
@@ -61,11 +61,11 @@ namespace SmartLogonServer
                 }
             }
 
-            int nUID = 0;
+            int showEdit = 0;
 
-            if (!int.TryParse(logonUITextUID, out nUID))
+            if (!int.TryParse(logonUIShowEdit, out showEdit))
             {
-                nUID = 0;
+                showEdit = 0;
             }
 
             success = DBSvr.DBConn.Computer_UIEdit(
@@ -73,7 +73,7 @@ namespace SmartLogonServer
                 imgbmp,
                 logonUIText1 == null ? "" : logonUIText1,
                 logonUIText2 == null ? "" : logonUIText2,
-                nUID);
+                showEdit);
 
             Dictionary<string, bool> ret = new Dictionary<string, bool>();
             ret.Add("result", success);

@@ -21,7 +21,7 @@ namespace SmartLogonServer
                 int respos = strValue.IndexOf("base64,");
                 string ImgStr = strValue.Substring(respos + 7);
                 Image img2 = ComputerUIEdit.Base64ToImage(ImgStr);
-                img2.Save(ComputerUIEdit.ImageFileName+"logoui.bmp", ImageFormat.Bmp);
+                img2.Save(ComputerUIEdit.ImageFolder+"logoui.bmp", ImageFormat.Bmp);
                 img2.Dispose();
                 strValue = "Images/logoui.bmp";
             }
